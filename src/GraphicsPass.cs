@@ -1,0 +1,9 @@
+namespace Bubbles
+{
+    public enum GraphicsPass
+    {
+        Opaque,
+        AlphaBlend,
+        Additive
+    }
+}

@@ -1,0 +1,7 @@
+namespace Bubbles
+{
+    public interface IDebugCommandExecutioner
+    {
+        void ExecuteCommand(string command);
+    }
+}

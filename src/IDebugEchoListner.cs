@@ -1,0 +1,7 @@
+namespace Bubbles
+{
+    public interface IDebugEchoListner
+    {
+        void Echo(DebugCommandMessage messageType, string text);
+    }
+}

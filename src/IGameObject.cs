@@ -1,0 +1,11 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Bubbles
+{
+    public interface IGameObject
+    {
+        void Update(GameTime gameTime);
+        void Draw(GameTime gameTime, GraphicsContext context);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Bubbles
+{
+    public enum LevelState 
+    {
+        Transition,
+        Intro,
+        Playing,
+        Succeeded,
+        Failed,
+    }
+}

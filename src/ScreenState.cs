@@ -1,0 +1,8 @@
+namespace Bubbles
+{
+    public enum ScreenState 
+    { 
+        Active, 
+        Hidden
+    }
+}

@@ -1,0 +1,9 @@
+namespace Bubbles
+{
+    public enum TextBlockAlignment
+    {
+        Center,
+        Left,
+        Right,
+    }
+}
