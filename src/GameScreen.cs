@@ -7,7 +7,6 @@ namespace Bubbles
   using Microsoft.Xna.Framework.Graphics;
   using Microsoft.Xna.Framework.Input.Touch;
   using Microsoft.Xna.Framework.Input;
-  using Microsoft.Xna.Framework.Storage;
 
   class GameScreen : Screen
   {

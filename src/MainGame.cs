@@ -60,27 +60,6 @@ namespace Bubbles
                 #region Android Extension Point IL3046
 
 ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelData, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelData>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelSurface, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelSurface>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelBubble, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelBubble>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelRectangle, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelRectangle>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelCircle, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelCircle>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelPolygon, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelPolygon>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ArrayReader`1[[Bubbles.LevelMetadata, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ArrayReader<LevelMetadata>(); });
-ContentTypeReaderManager.AddTypeCreator(
 "Bubbles.LevelMetadataReader, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
         () => { return new LevelMetadataReader(); });
 ContentTypeReaderManager.AddTypeCreator(
@@ -102,77 +81,11 @@ ContentTypeReaderManager.AddTypeCreator(
 "Bubbles.LevelDataReader, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
         () => { return new LevelDataReader(); });
 ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.BoundingRectangle, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<BoundingRectangle>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Bubbles.ScrollableBackground, BubblesGame]]",
-        () => { return new ReflectiveReader<ScrollableBackground>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ListReader`1[[Bubbles.ScrollableBackgroundLayer, BubblesGame]]",
-        () => { return new ListReader<ScrollableBackgroundLayer>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Bubbles.ScrollableBackgroundLayer, BubblesGame]]",
-        () => { return new ReflectiveReader<ScrollableBackgroundLayer>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ExternalReferenceReader",
-        () => { return new ExternalReferenceReader(); });
-ContentTypeReaderManager.AddTypeCreator(
 "Nine.Graphics.ParticleEffects.ParticleEffectReader, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
         () => { return new ParticleEffectReader(); });
 ContentTypeReaderManager.AddTypeCreator(
 "Nine.Graphics.BlendStateReader, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null",
         () => { return new BlendStateReader(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Range`1[[Microsoft.Xna.Framework.Color, Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553]], Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<Nine.Range<Color>>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Range`1[[System.Single, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]], Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<Nine.Range<System.Single>>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.BoxEmitter, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<BoxEmitter>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Bubbles.LightEmitter, BubblesGame, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<LightEmitter>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.ParticleEmitter, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<ParticleEmitter>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.RotationController, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<RotationController>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.ParticleController`1[[System.Single, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]], Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<ParticleController<System.Single>>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.ParticleController, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<ParticleController>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.ColorController, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<ColorController>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.ParticleController`1[[Nine.Range`1[[Microsoft.Xna.Framework.Color, Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553]], Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]], Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<ParticleController<Nine.Range<Color>>>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[Nine.Graphics.ParticleEffects.FadeController, Nine, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null]]",
-        () => { return new ReflectiveReader<FadeController>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ColorReader",
-        () => { return new ColorReader(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.SingleReader",
-        () => { return new SingleReader(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.NullableReader`1[[Microsoft.Xna.Framework.Matrix, Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553]]",
-        () => { return new NullableReader<Matrix>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.BooleanReader",
-        () => { return new BooleanReader(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.ReflectiveReader`1[[System.Random, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]]",
-        () => { return new ReflectiveReader<System.Random>(); });
-ContentTypeReaderManager.AddTypeCreator(
-"Microsoft.Xna.Framework.Content.TimeSpanReader",
-        () => { return new TimeSpanReader(); });
                 #endregion /* Android Extension Point IL3046 */
 
                 Graphics = new GraphicsDeviceManager(this);
