@@ -48,7 +48,7 @@ namespace Bubbles
         }
 
         float storedDelay;
-        public void Enlarge(float delay)
+        public void Enlarge(float delay = 0)
         {
             // The animation is built once and replayed. It is rebuilt only when the delay differs
             // from the previous call.

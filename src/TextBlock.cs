@@ -49,7 +49,7 @@ namespace Bubbles
         }
 
         float storedDelay;
-        public void Enlarge(float delay)
+        public void Enlarge(float delay = 0)
         {
             // Reuses the cached animation unless the delay differs from the previous call.
             if (autoScaleAnimation == null || storedDelay != delay)

@@ -1,0 +1,55 @@
+using System;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace Bubbles
+{
+    /// <summary>
+    /// Starts the game as the phone's launcher did, or LevelCaptureGame on one level.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// With no argument runs the game; with a level's asset name (e.g. Levels/Level1) shows
+        /// that level in LevelCaptureGame.
+        /// </summary>
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            if (args.Length > 0)
+            {
+                using (var game = new LevelCaptureGame())
+                {
+                    UseMouseAsTouch();
+                    // Setting LevelFile loads the level at once, so it waits for the device.
+                    var graphics = (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService));
+                    graphics.DeviceCreated += (o, e) => game.LevelFile = args[0];
+                    game.Run();
+                }
+                return;
+            }
+
+            using (var game = new BubblesGame())
+            {
+                JoinHost();
+                game.Run();
+            }
+        }
+
+        /// <summary>
+        /// Joins the game to its host as the phone's launcher did: the purchase bridge gets the
+        /// host's activity, and the mouse stands in for the touch screen.
+        /// </summary>
+        public static void JoinHost()
+        {
+            DalraNix.GoogleIAPMgr.initIAPMgr(new Android.App.Activity());
+            UseMouseAsTouch();
+        }
+
+        private static void UseMouseAsTouch()
+        {
+            TouchPanel.EnableMouseGestures = true;
+            TouchPanel.EnableMouseTouchPoint = true;
+        }
+    }
+}
