@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
@@ -20,7 +21,7 @@ namespace Bubbles
             {
                 using (var game = new LevelCaptureGame())
                 {
-                    UseMouseAsTouch();
+                    JoinHost(game);
                     // Setting LevelFile loads the level at once, so it waits for the device.
                     var graphics = (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService));
                     graphics.DeviceCreated += (o, e) => game.LevelFile = args[0];
@@ -31,25 +32,30 @@ namespace Bubbles
 
             using (var game = new BubblesGame())
             {
-                JoinHost();
+                Start(game);
                 game.Run();
             }
         }
 
         /// <summary>
-        /// Joins the game to its host as the phone's launcher did: the purchase bridge gets the
-        /// host's activity, and the mouse stands in for the touch screen.
+        /// Starts the game as the phone's launcher did: the purchase bridge gets the host's
+        /// activity, and the game joins this host.
         /// </summary>
-        public static void JoinHost()
+        public static void Start(BubblesGame game)
         {
             DalraNix.GoogleIAPMgr.initIAPMgr(new Android.App.Activity());
-            UseMouseAsTouch();
+            JoinHost(game);
         }
 
-        private static void UseMouseAsTouch()
+        /// <summary>
+        /// The mouse stands in for the touch screen. Xvfb's software OpenGL has no multisampled
+        /// visual, so the device is made without multisampling.
+        /// </summary>
+        private static void JoinHost(Game game)
         {
             TouchPanel.EnableMouseGestures = true;
             TouchPanel.EnableMouseTouchPoint = true;
+            ((GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).PreferMultiSampling = false;
         }
     }
 }

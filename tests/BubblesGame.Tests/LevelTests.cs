@@ -1,0 +1,117 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace Bubbles.Tests
+{
+    /// <summary>
+    /// Playing levels: the intro, flicking, rescuing, success, failure and the trial gate.
+    /// Level 1 holds three bubbles on a ledge and needs two in the basket.
+    /// </summary>
+    [Collection("Game")]
+    public class LevelTests
+    {
+        private readonly TestGame game;
+
+        public LevelTests(GameFixture fixture)
+        {
+            game = fixture.Game;
+        }
+
+        /// <summary>
+        /// Starts level 1 and skips its intro with a press, as a player does.
+        /// </summary>
+        private Level PlayLevel1()
+        {
+            Level level = game.Play("Levels/Level1");
+            Assert.Equal(LevelState.Intro, level.State);
+            TestGame.Click(level.InputControl.Input, 400, 240);
+            return level;
+        }
+
+        [Fact]
+        public void APressDuringTheIntroCreatesTheStartupsAndStartsPlay()
+        {
+            Level level = PlayLevel1();
+
+            Assert.Equal(LevelState.Playing, level.State);
+            Assert.Equal(level.LevelData.Startups.Length, level.WorldObjects.OfType<Bubble>().Count());
+        }
+
+        [Fact]
+        public void AFlickedBubbleFliesLandsSleepsAndBecomesReady()
+        {
+            Level level = PlayLevel1();
+            Bubble bubble = level.WorldObjects.OfType<Bubble>().First();
+            Assert.True(game.RunUntil(() => bubble.CanJump, 5));
+
+            // Drag from the bubble straight up: the flick goes that way.
+            Vector2 start = bubble.Position;
+            Vector2 at = level.WorldToScreen(start);
+            TestGame.Drag(level.InputControl.Input, at, at + new Vector2(0, -120));
+
+            Assert.Equal(BubbleState.Fly, bubble.State);
+            Assert.Equal(1, level.TotalJumps);
+            Assert.True(game.RunUntil(() => bubble.Position.Y < start.Y - 1, 1));
+            Assert.True(game.RunUntil(() => bubble.State == BubbleState.Sleep, 8));
+            Assert.False(bubble.CanJump);
+            Assert.True(game.RunUntil(() => bubble.CanJump, 2));
+        }
+
+        [Fact]
+        public void RescuingTheTargetSucceedsShowsTheSummarySavesAndUnlocksTheNextLevel()
+        {
+            Level level = game.Win("Levels/Level1");
+            Assert.Equal(2, level.RescuedBubbles);
+
+            // The summary counts up to its values.
+            game.Run(8);
+            Assert.Equal(1000, level.Summary.Bubbles);
+            Assert.Equal(level.Summary.Bubbles + level.Summary.Coins + level.Summary.Skill + level.Summary.Time, level.Summary.TotalScore);
+            Assert.True(game.GetLevelHighScore(0) >= level.Summary.TotalScore);
+            Assert.False(game.IsLevelLocked(1));
+        }
+
+        [Fact]
+        public void ALevelWhoseTargetCanNoLongerBeReachedFailsAndRestarts()
+        {
+            Level level = PlayLevel1();
+            foreach (Bubble bubble in level.WorldObjects.OfType<Bubble>().ToList())
+            {
+                level.DestroyBubble(bubble);
+            }
+
+            Assert.True(game.RunUntil(() => level.State == LevelState.Failed, 1));
+            Assert.True(game.RunUntil(() => game.Level != level && game.Level != null, 8));
+            Assert.Equal(0, game.Level.LevelData.Index);
+        }
+
+        [Fact]
+        public void InTrialModeTheEighthLevelShowsThePurchaseInsteadOfPlaying()
+        {
+            Level level = game.Play("Levels/Level8");
+            int bubbles = level.WorldObjects.Count;
+            game.Run(4);
+            Assert.NotEqual(LevelState.Playing, level.State);
+            Assert.Equal(bubbles, level.WorldObjects.Count);
+            Assert.False(level.InputControl.Input.Enabled);
+
+            // Buy and Menu sit at 310 and 490, y 390.
+            int requests = Guide.MarketplaceRequests;
+            TestGame.Click(level.Input, 310, 390);
+            Assert.Equal(requests + 1, Guide.MarketplaceRequests);
+
+            Guide.IsTrialMode = false;
+            try
+            {
+                level = game.Play("Levels/Level8");
+                Assert.True(game.RunUntil(() => level.State == LevelState.Playing, 10));
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+            }
+        }
+    }
+}
