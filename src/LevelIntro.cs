@@ -23,6 +23,11 @@ namespace Bubbles
         /// </summary>
         public const float IntroDuration = 2.5f;
 
+        /// <summary>
+        /// Seconds the intro's title and goal take to fade in or out.
+        /// </summary>
+        public const float IntroFade = 0.5f;
+
         private void CreateIntro(LevelData levelData)
         {
             // Transition starts at 1, covering the screen, and TransiteIn reveals the level.
@@ -43,48 +48,14 @@ namespace Bubbles
 
             State = LevelState.Intro;
 
-            float fade = 0.5f;
             Animation camera = levelData.CameraTrack.Length > 1 ? (Animation)new CameraAnimation(this, levelData.CameraTrack) : new DelayAnimation(IntroDuration);
 
+            // The title and goal fade in while the camera follows the track, then fade out.
             introAnimation = new SequentialAnimation(
                 new LayeredAnimation(
-                    new SequentialAnimation(
-                        new DelayAnimation(fade),
-                        new LayeredAnimation(
-                            new TweenAnimation<float>
-                            {
-                                To = 1,
-                                Curve = Curves.Exponential,
-                                Duration = TimeSpan.FromSeconds(fade),
-                                Target = introTitle,
-                                TargetProperty = "Alpha",
-                            },
-                            new TweenAnimation<float>
-                            {
-                                To = 1,
-                                Curve = Curves.Exponential,
-                                Duration = TimeSpan.FromSeconds(fade),
-                                Target = introGoal,
-                                TargetProperty = "Alpha",
-                            })),
+                    new SequentialAnimation(new DelayAnimation(IntroFade), FadeIntroText(1)),
                     camera),
-                new LayeredAnimation(
-                    new TweenAnimation<float>
-                    {
-                        To = 0,
-                        Curve = Curves.Exponential,
-                        Duration = TimeSpan.FromSeconds(fade),
-                        Target = introTitle,
-                        TargetProperty = "Alpha",
-                    },
-                    new TweenAnimation<float>
-                    {
-                        To = 0,
-                        Curve = Curves.Exponential,
-                        Duration = TimeSpan.FromSeconds(fade),
-                        Target = introGoal,
-                        TargetProperty = "Alpha",
-                    }));
+                FadeIntroText(0));
 
             // Play starts by itself when the intro ends, as it does on a first press.
             introAnimation.Completed += (o, e) =>
@@ -95,6 +66,27 @@ namespace Bubbles
                 }
             };
             introAnimation.Play();
+        }
+
+        private Animation FadeIntroText(float alpha)
+        {
+            return new LayeredAnimation(
+                new TweenAnimation<float>
+                {
+                    To = alpha,
+                    Curve = Curves.Exponential,
+                    Duration = TimeSpan.FromSeconds(IntroFade),
+                    Target = introTitle,
+                    TargetProperty = "Alpha",
+                },
+                new TweenAnimation<float>
+                {
+                    To = alpha,
+                    Curve = Curves.Exponential,
+                    Duration = TimeSpan.FromSeconds(IntroFade),
+                    Target = introGoal,
+                    TargetProperty = "Alpha",
+                });
         }
 
         private void StartPlaying()
