@@ -48,13 +48,14 @@ namespace Bubbles
         }
 
         /// <summary>
-        /// The mouse stands in for the touch screen. Xvfb's software OpenGL has no multisampled
+        /// The mouse stands in for the touch screen, through the touch screen's stand-in. Xvfb's software OpenGL has no multisampled
         /// visual, so the device is made without multisampling.
         /// </summary>
         private static void JoinHost(Game game)
         {
             TouchPanel.EnableMouseGestures = true;
             TouchPanel.EnableMouseTouchPoint = true;
+            game.Components.Add(new Android.Views.TouchScreen(game));
             ((GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).PreferMultiSampling = false;
         }
     }

@@ -83,9 +83,10 @@ namespace Nine
                 Raise(targets, MouseEventKind.Down, new MouseEventArgs(MouseButtons.Left, mouse.X, mouse.Y, 0));
             }
 
+            // A move in the frame that lets go was made while the button was held.
             if (mouse.X != last.X || mouse.Y != last.Y)
             {
-                Raise(targets, MouseEventKind.Move, new MouseEventArgs(button, mouse.X, mouse.Y, 0));
+                Raise(targets, MouseEventKind.Move, new MouseEventArgs(held || wasHeld ? MouseButtons.Left : MouseButtons.None, mouse.X, mouse.Y, 0));
             }
 
             if (!held && wasHeld)
