@@ -25,13 +25,13 @@ namespace MonoGame
         /// <summary>
         /// The manager passed to setMgr (the game's GIAPMgrJava), or null.
         /// </summary>
-        public static Java.Lang.Object Manager { get; private set; }
+        private static Java.Lang.Object Manager { get; set; }
 
         /// <summary>
         /// Calls the manager's method exported under exportName, as the Java side would, e.g.
-        /// CallManager("setLevelUnlocked", 3) or CallManager("alreadyBought").
+        /// CallManager("onSucceed", productId).
         /// </summary>
-        public static void CallManager(string exportName, params object[] args)
+        private static void CallManager(string exportName, params object[] args)
         {
             if (Manager == null)
             {
