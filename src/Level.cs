@@ -1990,24 +1990,29 @@ namespace Bubbles
 
             if (GamePadBackPressed || ExistButtonDown)
             {
-                // While input is enabled, back toggles the pause menu. resumeButton.Enabled shows
+                // While input is enabled, back toggles the pause menu. restartButton.Enabled shows
                 // whether that menu is already open.
                 if (InputControl.Input.Enabled)
                 {
                     ExistButtonDown = false;
-                    if (resumeButton.Enabled == false)
+                    if (restartButton.Enabled == false)
                     {
                         PlayBackSound();
                         Paused = true;
+                        pauseButtonDown = true;
                         menu.FocusedButton = resumeButton;
                         menu.ShowButtons(0, 180, 400, 390, new Button[] { restartButton, menuButton, soundButton });
                         TransiteOut();
                     }
-                    else if (resumeButton.Enabled == true)
+                    else if (restartButton.Enabled == true)
                     {
                         PlayBackSound();
                         Paused = false;
-                        menu.HideButtons(0, -1);
+                        pauseButtonDown = false;
+                        // Hides the pause menu as the pause button does, and keeps the pause button.
+                        menu.HideButton(1);
+                        menu.HideButton(2);
+                        menu.HideButton(3);
                         TransiteIn();
                         return;
                     }

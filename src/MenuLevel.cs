@@ -254,6 +254,8 @@ namespace Bubbles {
                 FlyTo(new Vector2(30, 10000));
                 menu.HideButton(0);
                 ShowMainMenuButtons();
+                // Closes the credits view, as the Escape path out of it does.
+                InputControl.Input.Enabled = false;
             };
 
             soundButton.Click += delegate(object o, EventArgs e) {
@@ -750,6 +752,8 @@ namespace Bubbles {
                 } else if (InputControl.Input.Enabled) {
                     PlayBackSound();
                     FlyTo(new Vector2(30, 1000));
+                    // Hides the credits' Back button, as backButton.Click does.
+                    menu.HideButton(0);
                     ShowMainMenuButtons(0.5f);
                     InputControl.Input.Enabled = false;
                 } else {

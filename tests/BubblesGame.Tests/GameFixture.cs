@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Nine;
 using Xunit;
 
@@ -140,6 +141,15 @@ namespace Bubbles.Tests
         public static void Click(Input input, int x, int y)
         {
             Drag(input, new Vector2(x, y), new Vector2(x, y));
+        }
+
+        /// <summary>
+        /// Escape (the phone's Back) pressed on a level, and the frame that reads it.
+        /// </summary>
+        public void Escape(Level level)
+        {
+            level.Input.RaiseKey(true, new KeyboardEventArgs(Keys.Escape));
+            Frame();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -30,6 +31,11 @@ namespace Bubbles.Tests
             return level;
         }
 
+        private static T Field<T>(Level level, string name)
+        {
+            return (T)typeof(Level).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+        }
+
         [Fact]
         public void APressDuringTheIntroCreatesTheStartupsAndStartsPlay()
         {
@@ -37,6 +43,46 @@ namespace Bubbles.Tests
 
             Assert.Equal(LevelState.Playing, level.State);
             Assert.Equal(level.LevelData.Startups.Length, level.WorldObjects.OfType<Bubble>().Count());
+        }
+
+        [Fact]
+        public void EscapeAndThePauseButtonEachPauseAndResumeWithOnePress()
+        {
+            Level level = PlayLevel1();
+            var pause = Field<Button>(level, "pauseButton");
+            var restart = Field<Button>(level, "restartButton");
+            game.Run(3);
+
+            // Escape opens the pause menu and closes it again; the pause button stays.
+            game.Escape(level);
+            Assert.True(level.Paused && restart.Enabled);
+            game.Escape(level);
+            Assert.False(level.Paused || restart.Enabled);
+            game.Run(1);
+            Assert.True(pause.Enabled && pause.Alpha > 0);
+
+            // Paused by the button (top left, 40, 50) and resumed by Escape, the button pauses
+            // again with one press and resumes with the next.
+            PressPause(level);
+            game.Escape(level);
+            Assert.False(level.Paused);
+            PressPause(level);
+            Assert.True(level.Paused && restart.Enabled);
+            PressPause(level);
+            Assert.False(level.Paused || restart.Enabled);
+
+            // Paused by Escape, one press of the button resumes.
+            game.Escape(level);
+            TestGame.Click(level.Input, 40, 50);
+            Assert.False(level.Paused);
+            game.Frame();
+            Assert.False(level.Paused || restart.Enabled);
+        }
+
+        private void PressPause(Level level)
+        {
+            TestGame.Click(level.Input, 40, 50);
+            game.Frame();
         }
 
         [Fact]
