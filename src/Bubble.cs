@@ -255,7 +255,11 @@ namespace Bubbles
                         SetFree();
                     }
                     State = BubbleState.Escaped;
-                    Level.RescuedBubbles += Weight;
+                    // A black bubble is not one to rescue: it does not count.
+                    if (!IsBlack)
+                    {
+                        Level.RescuedBubbles += Weight;
+                    }
                 }
                 touching.Add(fixtureB);
                 return true;

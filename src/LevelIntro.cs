@@ -101,6 +101,10 @@ namespace Bubbles
         /// </summary>
         public void CreateStartupBubbles(LevelData levelData)
         {
+            // Update runs introAnimation only during the intro, so the title and goal fade out
+            // here too, with the startups: a press that skips the intro leaves them up otherwise.
+            startupAnimation = FadeIntroText(0);
+            startupAnimation.Play();
             if (!levelData.DelayStartup)
             {
                 for (int i = 0; i < levelData.Startups.Length; i++)
@@ -121,7 +125,7 @@ namespace Bubbles
             }
             startups.Completed += (o, e) => StartupBubblesCreated = true;
 
-            startupAnimation = startups;
+            startupAnimation = new LayeredAnimation(startupAnimation, startups);
             startupAnimation.Play();
         }
 

@@ -18,6 +18,7 @@ namespace Android.Views
             null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
 
         private bool pressed;
+        private Point position;
 
         public TouchScreen(Game game)
             : base(game)
@@ -28,14 +29,23 @@ namespace Android.Views
 
         public override void Update(GameTime gameTime)
         {
-            MouseState mouse = Mouse.GetState();
+            Touch(Mouse.GetState());
+        }
+
+        /// <summary>
+        /// Hands one frame's left button on: the press, the release, and between them a move only
+        /// when the pointer has moved, as a finger on a touch screen reports it.
+        /// </summary>
+        public void Touch(MouseState mouse)
+        {
             bool down = mouse.LeftButton == ButtonState.Pressed;
-            if (down || pressed)
+            if (down ? !pressed || mouse.Position != position : pressed)
             {
                 TouchLocationState state = !down ? TouchLocationState.Released : pressed ? TouchLocationState.Moved : TouchLocationState.Pressed;
                 addEvent.Invoke(null, new object[] { 0, state, new Vector2(mouse.X, mouse.Y), true });
             }
             pressed = down;
+            position = mouse.Position;
         }
     }
 }

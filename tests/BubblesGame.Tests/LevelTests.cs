@@ -37,12 +37,19 @@ namespace Bubbles.Tests
         }
 
         [Fact]
-        public void APressDuringTheIntroCreatesTheStartupsAndStartsPlay()
+        public void APressDuringTheIntroCreatesTheStartupsStartsPlayAndFadesTheIntroOut()
         {
-            Level level = PlayLevel1();
+            Level level = game.Play("Levels/Level1");
+            var title = Field<TextBlock>(level, "introTitle");
+            var goal = Field<TextBlock>(level, "introGoal");
+            Assert.True(game.RunUntil(() => title.Alpha >= 1 && goal.Alpha >= 1, 3));
+            TestGame.Click(level.InputControl.Input, 400, 240);
 
             Assert.Equal(LevelState.Playing, level.State);
             Assert.Equal(level.LevelData.Startups.Length, level.WorldObjects.OfType<Bubble>().Count());
+            game.Run(1);
+            Assert.Equal(0, title.Alpha);
+            Assert.Equal(0, goal.Alpha);
         }
 
         [Fact]

@@ -1,5 +1,8 @@
+using System;
 using System.Reflection;
+using Android.Views;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Bubbles.Tests
@@ -50,6 +53,42 @@ namespace Bubbles.Tests
             {
                 shouldExit.SetValue(game, false);
             }
+        }
+
+        [Fact]
+        public void DraggingThePickerLeftShowsTheNextLevelAndRightThePreviousOne()
+        {
+            MenuLevel menu = game.ShowMenu();
+            TestGame.Click(menu.Input, 670, 390);
+            game.Run(1.5f);
+            int first = menu.CurrentLevelIndex;
+
+            var screen = new TouchScreen(game);
+            Drag(screen, 500, -200);
+            Assert.Equal((first + 1) % game.LevelMetadata.Length, menu.CurrentLevelIndex);
+            Drag(screen, 300, 200);
+            Assert.Equal(first, menu.CurrentLevelIndex);
+        }
+
+        /// <summary>
+        /// A press at (x, 240), a move by dx in ten steps over a third of a second, the pointer
+        /// then held still for half a second, and the release, handed on a frame at a time by the
+        /// touch screen.
+        /// </summary>
+        private void Drag(TouchScreen screen, int x, int dx)
+        {
+            for (int i = 0; i <= 50; i++)
+            {
+                Touch(screen, x + dx * Math.Min(i / 2, 10) / 10, ButtonState.Pressed);
+            }
+            Touch(screen, x + dx, ButtonState.Released);
+            game.Run(1);
+        }
+
+        private void Touch(TouchScreen screen, int x, ButtonState left)
+        {
+            screen.Touch(new MouseState(x, 240, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            game.Frame();
         }
     }
 }

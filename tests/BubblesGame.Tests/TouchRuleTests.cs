@@ -69,6 +69,18 @@ namespace Bubbles.Tests
             Assert.DoesNotContain(hard.Body, level.World.BodyList);
         }
 
+        /// <summary>
+        /// Dropped into the level's basket, a black bubble is not rescued.
+        /// </summary>
+        [Fact]
+        public void ABlackBubbleInTheBasketDoesNotCount()
+        {
+            Bubble black = level.CreateBubble(level.LevelData.EndingLocation.End + new Vector2(0, 1));
+            black.CreateBubble(1, 1);
+            Assert.True(game.RunUntil(() => black.State == BubbleState.Escaped, 5));
+            Assert.Equal(0, level.RescuedBubbles);
+        }
+
         [Fact]
         public void ARopeEndTiesABubbleThatAnotherBubbleKnocksFree()
         {
