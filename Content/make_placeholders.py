@@ -1,5 +1,6 @@
 #!/usr/bin/env python3
-"""Writes the blank placeholder art (white PNGs) and silent sounds under Content/.
+"""Writes the blank placeholder art (plain PNGs, white unless COLOURS names a colour) and silent
+sounds under Content/.
 
 Run from anywhere: python3 Content/make_placeholders.py. Output is deterministic, so the
 committed files only change when this script does. Sizes follow how the game draws each
@@ -14,14 +15,14 @@ import zlib
 ROOT = os.path.dirname(os.path.abspath(__file__))
 
 
-def png(path, w, h, alpha):
-    """Writes a white RGBA PNG whose alpha at (x, y) is alpha(x, y) in 0..1."""
+def png(path, w, h, alpha, rgb=(255, 255, 255)):
+    """Writes an RGBA PNG of one colour whose alpha at (x, y) is alpha(x, y) in 0..1."""
     rows = bytearray()
     for y in range(h):
         rows.append(0)
         for x in range(w):
             a = max(0, min(255, int(round(alpha(x, y) * 255))))
-            rows += bytes((255, 255, 255, a))
+            rows += bytes(rgb + (a,))
 
     def chunk(kind, data):
         return struct.pack(">I", len(data)) + kind + data + struct.pack(">I", zlib.crc32(kind + data) & 0xFFFFFFFF)
@@ -140,11 +141,20 @@ for icon in ("Back", "Buy", "Credit", "Menu", "Mute", "Play", "Restart", "Sound"
 for small in ("Rate", "Mail", "Facebook", "Game1", "Game2", "Game3", "Game4", "Game5"):
     TEXTURES["UI/%s.png" % small] = (64, 64, rect)
 
+# Text is drawn on the dialog and the picker's backdrop, so they are darker; the sound button
+# shows its state by the colour of its icon.
+COLOURS = {
+    "UI/Dialog.png": (40, 60, 100),
+    "UI/LevelBackdrop.png": (40, 60, 100),
+    "UI/Sound.png": (60, 170, 80),
+    "UI/Mute.png": (190, 60, 60),
+}
+
 SOUNDS = ["Back", "Click", "Coin", "Collide", "Grow", "Highscore", "Score", "Start", "Success", "Wood"]
 
 if __name__ == "__main__":
     for name, (w, h, shape) in sorted(TEXTURES.items()):
-        png(name, w, h, shape(w, h))
+        png(name, w, h, shape(w, h), COLOURS.get(name, (255, 255, 255)))
     for name in SOUNDS:
         wav("Audios/%s.wav" % name, 0.05, 1)
     wav("Audios/Ambience.wav", 0.25, 1)

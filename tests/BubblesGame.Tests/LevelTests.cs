@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Nine;
 using Xunit;
 
 namespace Bubbles.Tests
@@ -90,6 +91,21 @@ namespace Bubbles.Tests
         {
             TestGame.Click(level.Input, 40, 50);
             game.Frame();
+        }
+
+        [Fact]
+        public void TheWheelZoomsTheWideLevelOutAndBackIn()
+        {
+            Level level = game.Play("Levels/Level6");
+            TestGame.Click(level.InputControl.Input, 400, 240);
+
+            level.InputControl.Input.RaiseMouse(MouseEventKind.Wheel, new MouseEventArgs(MouseButtons.None, 400, 240, -600));
+            game.Run(2);
+            Assert.True(level.Camera.Zoom < level.Camera.MaxZoom / 2);
+
+            level.InputControl.Input.RaiseMouse(MouseEventKind.Wheel, new MouseEventArgs(MouseButtons.None, 400, 240, 600));
+            game.Run(2);
+            Assert.True(level.Camera.Zoom > level.Camera.MaxZoom - 0.1f);
         }
 
         [Fact]
