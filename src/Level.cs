@@ -538,7 +538,8 @@ namespace Bubbles
                         pauseButtonDown = false;
                         ExistButtonDown = false;
 
-                        // Indices 1 to 3 follow Add order in CreateMenu: menu, sound and resume.
+                        // Indices 1 to 3 are the pause menu that Update shows after the pause
+                        // button: restart, menu and sound.
                         menu.HideButton(1);
                         menu.HideButton(2);
                         menu.HideButton(3);
@@ -945,10 +946,10 @@ namespace Bubbles
             {
                 BackgroundMusic = LevelContent.Load<SoundEffect>(levelData.BackgroundMusic);
             }
-            // bgMusic is static and loaded only once, through the first level's LevelContent.
+            // bgMusic is static and loaded only once, through SharedContent, which no level unloads.
             if (bgMusic == null)
             {
-                bgMusic = LevelContent.Load<Song>("Audios/bgMusic.ogg");
+                bgMusic = SharedContent.Load<Song>("Audios/bgMusic.ogg");
             }
             if (BackgroundMusic != null)
             {
@@ -2827,21 +2828,25 @@ namespace Bubbles
 
             // The looping score sound starts when the first count begins and stops when the
             // highscore count ends, so it covers the whole count-up.
+            // With sound off when the level started, no score sound was loaded and none plays.
             scoreCountStart.Completed += (o, e) =>
             {
-                soundCount = scoreSound.CreateInstance();
-                soundCount.IsLooped = true;
                 if (SoundEnabled)
                 {
+                    soundCount = scoreSound.CreateInstance();
+                    soundCount.IsLooped = true;
                     soundCount.Play();
                 }
             };
 
             scoreCountEnd.Completed += (o, e) =>
             {
-                // soundCount is set only in scoreCountStart.Completed, so this handler relies on
-                // that delay ending before the highscore tween does.
-                soundCount.Stop();
+                // soundCount is set only in scoreCountStart.Completed, whose delay ends before the
+                // highscore tween does, and only when sound is on.
+                if (soundCount != null)
+                {
+                    soundCount.Stop();
+                }
             };
 
             // The new highscore is saved now, but the summary still counts up to the old
@@ -3554,16 +3559,10 @@ namespace Bubbles
 
         private void DrawSummary(GameTime gameTime, GraphicsContext context)
         {
-            // Null reference errors thrown while updating the summary animation are swallowed so
-            // that drawing goes on.
-            try
+            if (summaryAnimation != null)
             {
-                if (summaryAnimation != null)
-                {
-                    summaryAnimation.Update(gameTime);
-                }
+                summaryAnimation.Update(gameTime);
             }
-            catch (NullReferenceException ex) { }
 
             dialog.Draw(context);
             summaryCollectedBubblesValue.Text = Summary.Bubbles.ToString();

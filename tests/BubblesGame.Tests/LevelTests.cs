@@ -140,6 +140,19 @@ namespace Bubbles.Tests
             Assert.Equal(level.Summary.Bubbles + level.Summary.Coins + level.Summary.Skill + level.Summary.Time, level.Summary.TotalScore);
             Assert.True(game.GetLevelHighScore(0) >= level.Summary.TotalScore);
             Assert.False(game.IsLevelLocked(1));
+
+            // With sound off the level loads no score sound, and its summary counts up all the same.
+            Level.SoundEnabled = false;
+            try
+            {
+                level = game.Win("Levels/Level1");
+                game.Run(8);
+                Assert.Equal(1000, level.Summary.Bubbles);
+            }
+            finally
+            {
+                Level.SoundEnabled = true;
+            }
         }
 
         [Fact]
