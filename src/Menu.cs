@@ -87,18 +87,29 @@ namespace Bubbles
             this.buttons.Add(button);
         }
 
+        // The button whose tap pulse is running, and the scale it had before the pulse.
+        Button pulsedButton;
+        Vector2 pulsedScale;
+
         /// <summary>
-        /// Tap pulse: shrinks to 0.6 over 0.1s, then returns over 0.1s to the scale captured at
-        /// call time. The animation is keyed on the menu itself, so every click shares one channel.
+        /// Tap pulse: shrinks to 0.6 over 0.1s, then returns over 0.1s to the scale the button had
+        /// before. The animation is keyed on the menu itself, so every click shares one channel; a
+        /// click during a pulse first gives the pulsed button its scale back.
         /// </summary>
         public void Click(Button button)
         {
             var time = 0.2f;
             button.Alpha = 1;
+            if (pulsedButton != null)
+            {
+                pulsedButton.Scale = pulsedScale;
+            }
+            pulsedButton = button;
+            pulsedScale = button.Scale;
             // Keyed by the menu rather than the button.
             var ch = animations[this];
 
-            ch.Play(new SequentialAnimation(
+            var pulse = new SequentialAnimation(
                 new TweenAnimation<Vector2>
                 {
                     Target = button,
@@ -115,7 +126,9 @@ namespace Bubbles
                     Curve = Nine.Curves.Sin,
                     To = button.Scale,
                 }
-            ));
+            );
+            pulse.Completed += (o, e) => pulsedButton = null;
+            ch.Play(pulse);
         }
 
         /// <summary>
@@ -296,7 +309,7 @@ namespace Bubbles
         /// </summary>
         public void HideButtons(float delay, int index, Action onComplete)
         {
-            IAnimation anim = null;
+            IAnimation anim = null, indexAnim = null;
             for (var i = 0; i < showedButtons.Count; i++)
             {
                 var b = showedButtons[i];
@@ -337,10 +350,15 @@ namespace Bubbles
                         )
                     )
                 ));
+                if (i == index)
+                {
+                    indexAnim = anim;
+                }
             }
 
-            // onComplete fires when that last-in-list button's hide animation completes. With no
-            // shown buttons, it never fires.
+            // onComplete fires when the last button to go, the one at index or else the last in the
+            // list, completes its hide animation. With no shown buttons, it never fires.
+            anim = indexAnim ?? anim;
             if (onComplete != null && anim != null)
             {
                 anim.Completed += (o, e) =>

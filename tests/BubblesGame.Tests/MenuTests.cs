@@ -56,6 +56,23 @@ namespace Bubbles.Tests
         }
 
         [Fact]
+        public void TheSoundButtonTurnsSoundOffAndOnAgainAndKeepsItsSize()
+        {
+            MenuLevel menu = game.ShowMenu();
+            var sound = (Button)typeof(MenuLevel).GetField("soundButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+            Vector2 scale = sound.Scale;
+
+            // Sound sits at 490, 390. The second tap comes while the first one's pulse runs.
+            TestGame.Click(menu.Input, 490, 390);
+            game.Frame();
+            Assert.False(Level.SoundEnabled || game.SavedData.SoundEnabled);
+            TestGame.Click(menu.Input, 490, 390);
+            game.Run(1);
+            Assert.True(Level.SoundEnabled && game.SavedData.SoundEnabled);
+            Assert.Equal(scale, sound.Scale);
+        }
+
+        [Fact]
         public void DraggingThePickerLeftShowsTheNextLevelAndRightThePreviousOne()
         {
             MenuLevel menu = game.ShowMenu();
