@@ -48,10 +48,11 @@ namespace Bubbles
       { }
 
       // Each logo adds: 0.5 s wait, 0.5 s fade in, two short pauses and a 0.5 s fade out, about
-      // 1.52 s per logo.
+      // 1.52 s per logo. With no logo one blank round still runs, so that the game loads and the
+      // screen completes.
       var transitions = new SequentialAnimation();
 
-      for (int i = 0; i < this.textures.Count; i++)
+      for (int i = 0; i < Math.Max(1, this.textures.Count); i++)
       {
         transitions.Animations.Add(new DelayAnimation(0.5f));
 
