@@ -96,9 +96,9 @@ namespace Bubbles
             speed = (float)(level.Random.NextDouble()*0.5 + 1.0);
 
             // Calculate AABB
-            var max = System.Math.Max(sprite.Size.X, sprite.Size.Y) * 0.5f;
-            // The box is square, half the larger sprite side on each axis, so it covers the
-            // balloon at any rotation around its centre.
+            var max = sprite.Size.Length();
+            // The box is square, the sprite's diagonal on each axis, so it covers the balloon at
+            // any rotation around its bottom, where the rope ends.
             AABB = new BoundingRectangle() { Min = -Vector2.One * max, Max = Vector2.One * max };
         }
 

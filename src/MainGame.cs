@@ -198,6 +198,7 @@ ContentTypeReaderManager.AddTypeCreator(
             catch (Exception e)
             {
                 TrackException(e);
+                throw;
             }
         }
 
@@ -586,6 +587,7 @@ ContentTypeReaderManager.AddTypeCreator(
 
         private double exitTime = 0;
         private int pressCount = 0;
+        private ButtonState lastBackButtonState = ButtonState.Released;
         /// <summary>
         ///     Update game.
         /// </summary>
@@ -612,11 +614,12 @@ ContentTypeReaderManager.AddTypeCreator(
                         pressCount = 0;
                         exitTime = 0;
                     }
-                    else if (backButtonState == ButtonState.Pressed)
+                    else if (backButtonState == ButtonState.Pressed && lastBackButtonState == ButtonState.Released)
                     {
                         Exit();
                     }
                 }
+                lastBackButtonState = backButtonState;
                 base.Update(gameTime);
             }
             catch (Exception e)
