@@ -52,7 +52,7 @@ namespace Bubbles
       {
         transitions.Animations.Add(
           new SequentialAnimation(
-            new DelayAnimation(0.1f * (float)i),
+            new DelayAnimation(0.1f * i),
             new SequentialAnimation(
               new TweenAnimation<Vector2>
               {
@@ -90,8 +90,8 @@ namespace Bubbles
       // The animation advances in Draw, so the pulse only plays while the dialog is drawn.
       this.AnimationPlayer.Update(gameTime);
 
-      foreach (var cirlce in this.Circles)
-        cirlce.Draw(context);
+      foreach (var circle in this.Circles)
+        circle.Draw(context);
     }
   }
 }

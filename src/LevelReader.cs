@@ -33,8 +33,7 @@ namespace Bubbles
 
             // The array is read with a type header. The cast throws if the stored elements are not
             // Vector2.
-            var temp = input.ReadObject<Array>();
-            item.Vertices = (Vector2[])temp;
+            item.Vertices = (Vector2[])input.ReadObject<Array>();
 
             // Read raw, without a type header, so the writer must write this value raw as well.
             item.Bounds = input.ReadRawObject<Nine.BoundingRectangle>();

@@ -93,12 +93,12 @@ namespace Bubbles
                 }
 
                 // Centre origin, so each star is centred on its position.
-                var w = new Vector2(this.Texture.Width / 2, this.Texture.Height / 2);
+                var origin = new Vector2(this.Texture.Width / 2, this.Texture.Height / 2);
 
                 // Stars sit 40 apart around X, drawn 5 above Y.
-                context.SpriteBatch.Draw(this.Texture, new Vector2(X - 40, Y - 5), null, stars < 1 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, w, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
-                context.SpriteBatch.Draw(this.Texture, new Vector2(X, Y - 5), null, stars < 2 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, w, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
-                context.SpriteBatch.Draw(this.Texture, new Vector2(X + 40, Y - 5), null, stars < 3 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, w, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
+                context.SpriteBatch.Draw(this.Texture, new Vector2(X - 40, Y - 5), null, stars < 1 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, origin, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
+                context.SpriteBatch.Draw(this.Texture, new Vector2(X, Y - 5), null, stars < 2 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, origin, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
+                context.SpriteBatch.Draw(this.Texture, new Vector2(X + 40, Y - 5), null, stars < 3 ? Color.Gray * this.Alpha : Color.Gold * this.Alpha, 0, origin, this.Scale * this.BaseScale, SpriteEffects.None, 0f);
             }
         }
     }

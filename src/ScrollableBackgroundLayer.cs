@@ -28,11 +28,11 @@ namespace Bubbles
       {
         // Step between tiles: texture width 100, scale 1, gap 10 and scene scale 2 give 220
         // pixels.
-        float seperation = (this.Texture.Width * this.Scale + this.Seperation) * sceneScale;
+        float step = (this.Texture.Width * this.Scale + this.Seperation) * sceneScale;
         // A ScrollFactor of 1 pins the layer; lower factors move it with the scene position, 40
         // pixels per unit of (1 - factor).
-        float x = (this.Position.X + scenePosition.X * (1 - this.ScrollFactor.X) * 40) * sceneScale;
-        float y = (this.Position.Y + scenePosition.Y * (1 - this.ScrollFactor.Y) * 40) * sceneScale;
+        float x = (this.Position.X + scenePosition.X * (1 - this.ScrollFactor.X) * GameSettings.InvertWorldScale) * sceneScale;
+        float y = (this.Position.Y + scenePosition.Y * (1 - this.ScrollFactor.Y) * GameSettings.InvertWorldScale) * sceneScale;
 
         if (!IsTiled)
         {
@@ -43,20 +43,20 @@ namespace Bubbles
 
         // Shifting by whole steps keeps the tile phase while moving x to or left of zero, so
         // tiling can begin from the left edge.
-        int offset = (int)Math.Ceiling(x / seperation);
-        x -= seperation * offset;
+        int offset = (int)Math.Ceiling(x / step);
+        x -= step * offset;
 
         // Steps forward to the first tile that still overlaps the left clip edge, so none is drawn
         // fully off screen.
         while (x < clipBounds.Min.X - this.Texture.Width * this.Scale * sceneScale)
-          x += seperation;
+          x += step;
 
         // Tiles go out until one would start at or past the right clip edge; a zero step here
         // would never end.
         while (x < clipBounds.Max.X)
         {
           spriteBatch.Draw(this.Texture, new Vector2(x, y), null, this.Color, 0, Vector2.Zero, this.Scale * sceneScale, SpriteEffects.None, 0);
-          x += seperation;
+          x += step;
         }
       }
     }

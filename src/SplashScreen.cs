@@ -21,7 +21,7 @@ namespace Bubbles
     public event Action Complete;
     public event Action LoadContent;
 
-    AnimationPlayer transitions = new AnimationPlayer();
+    AnimationPlayer animationPlayer = new AnimationPlayer();
     List<Texture2D> textures = new List<Texture2D>();
     int index = 0;
     ContentManager content;
@@ -37,12 +37,12 @@ namespace Bubbles
 
       try
       {
-        int index = 0;
+        int logoIndex = 0;
 
         // Logos load as Logo_0, Logo_1, … until a load throws; the first missing index ends the
         // list, so there must be no gaps.
         while (true)
-          this.textures.Add(content.LoadTexture(string.Format(textureNameFormat, index++)));
+          this.textures.Add(content.LoadTexture(string.Format(textureNameFormat, logoIndex++)));
       }
       catch (Exception)
       { }
@@ -101,7 +101,7 @@ namespace Bubbles
           }
         };
       }
-      this.transitions.Play(transitions);
+      this.animationPlayer.Play(transitions);
     }
     public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
@@ -111,7 +111,7 @@ namespace Bubbles
     {
       // The animation advances in Draw, not Update, so the sequence only progresses while this
       // screen is the one drawn.
-      this.transitions.Update(gameTime);
+      this.animationPlayer.Update(gameTime);
 
       if (index >= this.textures.Count)
       {

@@ -79,9 +79,9 @@ namespace Bubbles
 
 			// Size is in pixels, so the scale is relative to the texture. For example, a 64-pixel
 			// texture with Size 128 and Scale 1 draws at twice its size.
-			var sizeXna = new Vector2 (Size.X * Scale.X / Texture.Width, 
+			var drawScale = new Vector2 (Size.X * Scale.X / Texture.Width, 
 				Size.Y * Scale.Y / Texture.Height);
-			context.SpriteBatch.Draw (Texture, Position, null, Color*Alpha, Rotation, Origin, sizeXna, 0, 0);
+			context.SpriteBatch.Draw (Texture, Position, null, Color*Alpha, Rotation, Origin, drawScale, 0, 0);
 		}
 
 		public void DrawAdditive (GraphicsContext context, float brightness)
@@ -89,10 +89,10 @@ namespace Bubbles
 			if (Alpha <= 0)
 				return;
 
-			var sizeXna = new Vector2 (Size.X * Scale.X / Texture.Width, 
+			var drawScale = new Vector2 (Size.X * Scale.X / Texture.Width, 
 				Size.Y * Scale.Y / Texture.Height);
 			// Alpha only decides whether to draw here, and the tint uses brightness instead.
-			context.SpriteBatch.Draw (Texture, Position, null, Color * brightness, Rotation, Origin, sizeXna, 0, 0);
+			context.SpriteBatch.Draw (Texture, Position, null, Color * brightness, Rotation, Origin, drawScale, 0, 0);
 		}
 	}
 }
