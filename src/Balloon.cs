@@ -66,12 +66,12 @@ namespace Bubbles
             sprite = new Sprite(level.SharedContent.LoadTexture("Textures/Ball"));
             sprite.Color = Palette[level.Random.Next(Palette.Length)];
             sprite.Position = position;
-            sprite.Size = new Vector2(90, 120) * 0.025f;
+            sprite.Size = new Vector2(90, 120) * GameSettings.WorldScale;
             sprite.Origin.Y = sprite.Origin.Y * 2.0f; // Altering origin...
 
             highlight = new Sprite(level.SharedContent.LoadTexture("Textures/Balloon"));
             highlight.Position = position;
-            highlight.Size = new Vector2(90, 120) * 0.025f;
+            highlight.Size = new Vector2(90, 120) * GameSettings.WorldScale;
             highlight.Origin.Y = highlight.Origin.Y * 2.0f; // Altering origin...
 
             // Rope length is scaled by a random factor in [0.8, 1.2), so a 5 m request gives a
@@ -96,10 +96,10 @@ namespace Bubbles
             speed = (float)(level.Random.NextDouble()*0.5 + 1.0);
 
             // Calculate AABB
-            var max = sprite.Size.Length();
+            var diagonal = sprite.Size.Length();
             // The box is square, the sprite's diagonal on each axis, so it covers the balloon at
             // any rotation around its bottom, where the rope ends.
-            AABB = new BoundingRectangle() { Min = -Vector2.One * max, Max = Vector2.One * max };
+            AABB = new BoundingRectangle() { Min = -Vector2.One * diagonal, Max = Vector2.One * diagonal };
         }
 
         public void Update(GameTime gameTime)
@@ -164,11 +164,10 @@ namespace Bubbles
         {
             // AABB is a struct, so the copy is moved to the balloon position without changing the
             // stored local box.
-            var temp = AABB;
-            temp.Min += Rope.EndBody.Position;
-            temp.Max += Rope.EndBody.Position;
-            var contain = ClipBounds.Contains(temp);
-            return contain != ContainmentType.Disjoint;
+            var aabb = AABB;
+            aabb.Min += Rope.EndBody.Position;
+            aabb.Max += Rope.EndBody.Position;
+            return ClipBounds.Contains(aabb) != ContainmentType.Disjoint;
         }
     }
 }

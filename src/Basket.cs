@@ -59,7 +59,7 @@ namespace Bubbles
             {
                 // The requested length lies in [5, 6.25) before Balloon applies its own random
                 // factor.
-                var balloon = level.CreateBallon(position + GetPinOffset(), level.Random.Next(200f, 250f) * 0.025f);
+                var balloon = level.CreateBallon(position + GetPinOffset(), level.Random.Next(200f, 250f) * GameSettings.WorldScale);
                 balloon.IsAttachedToBasket = true;
                 ballons.Add(balloon);
             }
@@ -67,14 +67,14 @@ namespace Bubbles
             // The points are in texture pixels, and multiplying by 0.025 converts them to metres,
             // for example -60 becomes -1.5.
             Vertices vertices = new Vertices();
-            vertices.Add(new Vector2(-60, 44) * 0.025f * Scale);
-            vertices.Add(new Vector2(-87, 24) * 0.025f * Scale);
-            vertices.Add(new Vector2(-76, 74) * 0.025f * Scale);
-            vertices.Add(new Vector2(-34, 106) * 0.025f * Scale);
-            vertices.Add(new Vector2(41, 106) * 0.025f * Scale);
-            vertices.Add(new Vector2(79, 72) * 0.025f * Scale);
-            vertices.Add(new Vector2(85, 21) * 0.025f * Scale);
-            vertices.Add(new Vector2(60, 41) * 0.025f * Scale);
+            vertices.Add(new Vector2(-60, 44) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(-87, 24) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(-76, 74) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(-34, 106) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(41, 106) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(79, 72) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(85, 21) * GameSettings.WorldScale * Scale);
+            vertices.Add(new Vector2(60, 41) * GameSettings.WorldScale * Scale);
 
 
             body = BodyFactory.CreateBody(level.World);
@@ -94,10 +94,9 @@ namespace Bubbles
                 fixtures.Add(fixture);
             }
 
-            var worldBody = body;
             // A joint fixed to a world point with a soft spring and a short length lets the basket
             // swing and bob around where it started.
-            level.World.AddJoint(dragJoint = new FarseerPhysics.Dynamics.Joints.FixedDistanceJoint(worldBody, Vector2.Zero, position));
+            level.World.AddJoint(dragJoint = new FarseerPhysics.Dynamics.Joints.FixedDistanceJoint(body, Vector2.Zero, position));
             dragJoint.DampingRatio = 0.9f;
             dragJoint.Frequency = 1.2f;
             dragJoint.Length = 0.1f;
@@ -106,7 +105,7 @@ namespace Bubbles
             var colFixture = FixtureFactory.CreateRectangle(level.World, 2.5f, 0.25f, 1);
             // The static bar sits 1.75 m below the basket origin and must be kept in the same
             // place as the line in Draw that moves it.
-            colFixture.Body.Position = position + Vector2.UnitY * 70f * 0.025f * Scale;
+            colFixture.Body.Position = position + Vector2.UnitY * 70f * GameSettings.WorldScale * Scale;
             colFixture.Body.BodyType = BodyType.Static;
             colFixture.CollidesWith = CollisionCategory.Cat1 | CollisionCategory.Cat10;
             colFixture.CollisionCategories = CollisionCategory.Cat11;
@@ -116,7 +115,7 @@ namespace Bubbles
 
         private Vector2 GetPinOffset()
         {
-            return -Vector2.UnitY * 80f * 0.025f * Scale;
+            return -Vector2.UnitY * 80f * GameSettings.WorldScale * Scale;
         }
 
         public void Draw(GameTime gameTime, GraphicsContext context)
@@ -130,7 +129,7 @@ namespace Bubbles
                     item.Rope.StartBody.Position = body.Position + GetPinOffset();
                 }
 
-                collision.Position = body.Position + Vector2.UnitY * 70f * 0.025f * Scale;
+                collision.Position = body.Position + Vector2.UnitY * 70f * GameSettings.WorldScale * Scale;
                 sprite.Position = body.Position + Vector2.UnitY * level.EndingBasketVerticalOffset;
                 sprite.Rotation = body.Rotation;
                 sprite.Draw(context);
@@ -142,7 +141,7 @@ namespace Bubbles
             {
                 // The camera target is 2.5 m above the body and includes the same vertical offset
                 // used for drawing.
-                return body.Position - Vector2.UnitY * 100f * 0.025f + Vector2.UnitY * level.EndingBasketVerticalOffset;
+                return body.Position - Vector2.UnitY * 100f * GameSettings.WorldScale + Vector2.UnitY * level.EndingBasketVerticalOffset;
             }
         }
     }

@@ -80,7 +80,7 @@ namespace Bubbles
 
 		private Action[] Expressions;
 		private Action CurrentExpression;
-		private bool mirrored;
+		private bool unmirrored;
 
 		private const float MinStretchSpeed = 1;
 		private const float MaxStretchSpeed = 10;
@@ -479,46 +479,46 @@ namespace Bubbles
 			CurrentExpression.Invoke();
 
 			// Same easing rate as the body: 10 per second, capped at 1.
-			float max = (float)Math.Min(10 * gameTime.ElapsedGameTime.TotalSeconds, 1);
-			// When mirrored is true the targets are used as written. Otherwise each left part
+			float easing = (float)Math.Min(10 * gameTime.ElapsedGameTime.TotalSeconds, 1);
+			// When unmirrored is true the targets are used as written. Otherwise each left part
 			// takes the right part's target with X negated, and the reverse.
-			if (mirrored)
+			if (unmirrored)
 			{
-				leftEye.Position += (leftEyePosition - leftEye.Position) * max;
-				leftEye.Size += (leftEyeSize - leftEye.Size) * max;
-				leftEye.Rotation += (leftEyeRotation - leftEye.Rotation) * max;
-				leftEyeball.Position += (leftEyeballPosition - leftEyeball.Position) * max;
-				leftEyeball.Size += (leftEyeballSize - leftEyeball.Size) * max;
-				leftEyeball.Rotation += (leftEyeballRotation - leftEyeball.Rotation) * max;
-				rightEye.Position += (rightEyePosition - rightEye.Position) * max;
-				rightEye.Size += (rightEyeSize - rightEye.Size) * max;
-				rightEye.Rotation += (rightEyeRotation - rightEye.Rotation) * max;
-				rightEyeball.Position += (rightEyeballPosition - rightEyeball.Position) * max;
-				rightEyeball.Size += (rightEyeballSize - rightEyeball.Size) * max;
-				rightEyeball.Rotation += (rightEyeballRotation - rightEyeball.Rotation) * max;
-				mouth.Position += (mouthPosition - mouth.Position) * max;
-				mouth.Size += (mouthSize - mouth.Size) * max;
-				mouth.Rotation += (mouthRotation - mouth.Rotation) * max;
+				leftEye.Position += (leftEyePosition - leftEye.Position) * easing;
+				leftEye.Size += (leftEyeSize - leftEye.Size) * easing;
+				leftEye.Rotation += (leftEyeRotation - leftEye.Rotation) * easing;
+				leftEyeball.Position += (leftEyeballPosition - leftEyeball.Position) * easing;
+				leftEyeball.Size += (leftEyeballSize - leftEyeball.Size) * easing;
+				leftEyeball.Rotation += (leftEyeballRotation - leftEyeball.Rotation) * easing;
+				rightEye.Position += (rightEyePosition - rightEye.Position) * easing;
+				rightEye.Size += (rightEyeSize - rightEye.Size) * easing;
+				rightEye.Rotation += (rightEyeRotation - rightEye.Rotation) * easing;
+				rightEyeball.Position += (rightEyeballPosition - rightEyeball.Position) * easing;
+				rightEyeball.Size += (rightEyeballSize - rightEyeball.Size) * easing;
+				rightEyeball.Rotation += (rightEyeballRotation - rightEyeball.Rotation) * easing;
+				mouth.Position += (mouthPosition - mouth.Position) * easing;
+				mouth.Size += (mouthSize - mouth.Size) * easing;
+				mouth.Rotation += (mouthRotation - mouth.Rotation) * easing;
 			}
 			else
 			{
-				leftEye.Position += (new Vector2(-rightEyePosition.X, rightEyePosition.Y) - leftEye.Position) * max;
-				leftEye.Size += (leftEyeSize - leftEye.Size) * max;
-				leftEye.Rotation += (leftEyeRotation - leftEye.Rotation) * max;
-				leftEyeball.Position += (new Vector2(-rightEyeballPosition.X, rightEyeballPosition.Y) - leftEyeball.Position) * max;
-				leftEyeball.Size += (leftEyeballSize - leftEyeball.Size) * max;
-				leftEyeball.Rotation += (leftEyeballRotation - leftEyeball.Rotation) * max;
-				rightEye.Position += (new Vector2(-leftEyePosition.X, leftEyePosition.Y) - rightEye.Position) * max;
-				rightEye.Size += (rightEyeSize - rightEye.Size) * max;
-				rightEye.Rotation += (rightEyeRotation - rightEye.Rotation) * max;
-				rightEyeball.Position += (new Vector2(-leftEyeballPosition.X, leftEyeballPosition.Y) - rightEyeball.Position) * max;
-				rightEyeball.Size += (rightEyeballSize - rightEyeball.Size) * max;
-				rightEyeball.Rotation += (rightEyeballRotation - rightEyeball.Rotation) * max;
-				mouth.Position += (new Vector2(-mouthPosition.X, mouthPosition.Y) - mouth.Position) * max;
-				mouth.Size += (mouthSize - mouth.Size) * max;
+				leftEye.Position += (new Vector2(-rightEyePosition.X, rightEyePosition.Y) - leftEye.Position) * easing;
+				leftEye.Size += (leftEyeSize - leftEye.Size) * easing;
+				leftEye.Rotation += (leftEyeRotation - leftEye.Rotation) * easing;
+				leftEyeball.Position += (new Vector2(-rightEyeballPosition.X, rightEyeballPosition.Y) - leftEyeball.Position) * easing;
+				leftEyeball.Size += (leftEyeballSize - leftEyeball.Size) * easing;
+				leftEyeball.Rotation += (leftEyeballRotation - leftEyeball.Rotation) * easing;
+				rightEye.Position += (new Vector2(-leftEyePosition.X, leftEyePosition.Y) - rightEye.Position) * easing;
+				rightEye.Size += (rightEyeSize - rightEye.Size) * easing;
+				rightEye.Rotation += (rightEyeRotation - rightEye.Rotation) * easing;
+				rightEyeball.Position += (new Vector2(-leftEyeballPosition.X, leftEyeballPosition.Y) - rightEyeball.Position) * easing;
+				rightEyeball.Size += (rightEyeballSize - rightEyeball.Size) * easing;
+				rightEyeball.Rotation += (rightEyeballRotation - rightEyeball.Rotation) * easing;
+				mouth.Position += (new Vector2(-mouthPosition.X, mouthPosition.Y) - mouth.Position) * easing;
+				mouth.Size += (mouthSize - mouth.Size) * easing;
 				// Reflects the mouth angle about the vertical, θ becomes π − θ. 268 degrees
 				// becomes -88 degrees.
-				mouth.Rotation += (-(mouthRotation - MathHelper.PiOver2) + MathHelper.PiOver2 - mouth.Rotation) * max;
+				mouth.Rotation += (-(mouthRotation - MathHelper.PiOver2) + MathHelper.PiOver2 - mouth.Rotation) * easing;
 			}
 		}
 
@@ -532,7 +532,7 @@ namespace Bubbles
 			}
 			CurrentExpression = nextExpression;
 			// Either orientation with even odds.
-			mirrored = level.Random.Next(2) == 0;
+			unmirrored = level.Random.Next(2) == 0;
 		}
 
 		public void Draw(GameTime gameTime, GraphicsContext context)

@@ -29,12 +29,12 @@ namespace Bubbles
             Sprite.Color = circle.Color;
 
             // create a static circle
-            Fixture body = FixtureFactory.CreateCircle(level.World, circle.Radius, 1);
-            body.Body.Position = circle.Position;
-            body.Body.BodyType = BodyType.Static;
+            Fixture fixture = FixtureFactory.CreateCircle(level.World, circle.Radius, 1);
+            fixture.Body.Position = circle.Position;
+            fixture.Body.BodyType = BodyType.Static;
             // Bounces keep 60% of normal speed, and zero friction adds no spin on contact.
-            body.Restitution = 0.6f;
-            body.Friction = 0.0f;
+            fixture.Restitution = 0.6f;
+            fixture.Friction = 0.0f;
         }
 
         public void Draw(GameTime gameTime, GraphicsContext context)

@@ -22,21 +22,21 @@ namespace Bubbles
         Color color;
         Vector3[] lineStrip;
 
-        public DrawableLineStrip(Level level, LevelSurface polygon)
+        public DrawableLineStrip(Level level, LevelSurface surface)
         {
             Level = level;
-            if (!string.IsNullOrEmpty(polygon.Texture))
+            if (!string.IsNullOrEmpty(surface.Texture))
             {
                 // Without a texture Draw renders nothing for this strip.
-                Texture = level.LevelContent.LoadTexture(polygon.Texture);
+                Texture = level.LevelContent.LoadTexture(surface.Texture);
             }
-            lineStrip = new Vector3[polygon.Vertices.Length];
-            for (int i = 0; i < polygon.Vertices.Length; i++)
+            lineStrip = new Vector3[surface.Vertices.Length];
+            for (int i = 0; i < surface.Vertices.Length; i++)
             {
-                lineStrip[i] = new Vector3(polygon.Vertices[i], 0);
+                lineStrip[i] = new Vector3(surface.Vertices[i], 0);
             }
-            width = polygon.Width;
-            color = polygon.Color;
+            width = surface.Width;
+            color = surface.Color;
         }
 
         public void Update(GameTime gameTime)

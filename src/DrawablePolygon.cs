@@ -38,14 +38,14 @@ namespace Bubbles
             }
 
             // create a static polygon
-            Fixture body = FixtureFactory.CreatePolygon(this.Level.World, new FarseerPhysics.Common.Vertices(polygon.Vertices), 1);
-            body.Body.BodyType = BodyType.Static;
-            body.Body.LinearDamping = 0.0f;
-            body.Body.AngularDamping = 0.0f;
-            body.Restitution = polygon.Restitution;
-            body.Friction = polygon.Friction;
+            Fixture fixture = FixtureFactory.CreatePolygon(this.Level.World, new FarseerPhysics.Common.Vertices(polygon.Vertices), 1);
+            fixture.Body.BodyType = BodyType.Static;
+            fixture.Body.LinearDamping = 0.0f;
+            fixture.Body.AngularDamping = 0.0f;
+            fixture.Restitution = polygon.Restitution;
+            fixture.Friction = polygon.Friction;
             // UserData lets contact handlers map the fixture back to this polygon.
-            body.UserData = this;
+            fixture.UserData = this;
 
             vertices = new VertexPositionColorTexture[polygon.Vertices.Length];
             for (int i = 0; i < polygon.Vertices.Length; i++)
@@ -54,7 +54,7 @@ namespace Bubbles
                 vertices[i].Color = Color.White;
                 // UV comes from world position (0.175 per unit), so the texture tiles seamlessly
                 // across neighbouring polygons.
-                vertices[i].TextureCoordinate = new Vector2(vertices[i].Position.X * 0.175f, vertices[i].Position.Y * 0.175f);
+                vertices[i].TextureCoordinate = new Vector2(vertices[i].Position.X * GameSettings.TileScale, vertices[i].Position.Y * GameSettings.TileScale);
             }
 
             // Fan from vertex 0: n vertices give n-2 triangles, e.g. a pentagon gives indices

@@ -71,17 +71,17 @@ namespace Bubbles
             {
                 // Collision shape uses the swapped width, height and rotation so it matches the
                 // sprite.
-                Fixture body = FixtureFactory.CreateRectangle(level.World, rectangle.Width, rectangle.Height, 0.08f);
-                body.Body.Position = rectangle.Position;
-                body.Body.Rotation = rectangle.Rotation;
-                body.Body.BodyType = rectangle.IsStatic ? BodyType.Static : BodyType.Dynamic;
-                body.Restitution = 0.3f;
+                Fixture fixture = FixtureFactory.CreateRectangle(level.World, rectangle.Width, rectangle.Height, 0.08f);
+                fixture.Body.Position = rectangle.Position;
+                fixture.Body.Rotation = rectangle.Rotation;
+                fixture.Body.BodyType = rectangle.IsStatic ? BodyType.Static : BodyType.Dynamic;
+                fixture.Restitution = 0.3f;
                 // Static pieces get very high friction so things rest on them; dynamic pieces
                 // slide more.
-                body.Friction = rectangle.IsStatic ? 10.0f : 0.5f;
-                body.UserData = this;
+                fixture.Friction = rectangle.IsStatic ? 10.0f : 0.5f;
+                fixture.UserData = this;
                 // Collides with every category except Cat2 (coins), Cat10 and Cat11.
-                body.CollidesWith = CollisionCategory.Cat1 |
+                fixture.CollidesWith = CollisionCategory.Cat1 |
                     CollisionCategory.Cat3 |
                     CollisionCategory.Cat4 |
                     CollisionCategory.Cat5 |
@@ -109,16 +109,16 @@ namespace Bubbles
                     CollisionCategory.Cat29 |
                     CollisionCategory.Cat30 |
                     CollisionCategory.Cat31;
-                Body = body.Body;
+                Body = fixture.Body;
             }
 
 
             // Square of half-size equal to half the longest side, e.g. 4×2 gives -2..2. That
             // covers the box at any rotation angle in one direction, though not its full diagonal.
-            float d = (float)Math.Max(rectangle.Width, rectangle.Height) * 0.5f;
+            float halfSize = Math.Max(rectangle.Width, rectangle.Height) * 0.5f;
             AABB = new BoundingRectangle();
-            AABB.Min = -Vector2.One * d;
-            AABB.Max = Vector2.One * d;
+            AABB.Min = -Vector2.One * halfSize;
+            AABB.Max = Vector2.One * halfSize;
             // With no body the rectangle never moves, so the bound is fixed in world space here.
             // With a body it stays local and CullTest adds the current position.
             if (Body == null)

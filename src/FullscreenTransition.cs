@@ -31,7 +31,7 @@ namespace Bubbles
     }
     public void Draw(GameTime gameTime, GraphicsContext context)
     {
-      var progress = (float)Percentage;
+      var progress = Percentage;
 
       // Scaled so one circle spans the spacing times √2 (the cell diagonal) times ScaleFactor,
       // covering the gaps once fully grown.
@@ -45,22 +45,22 @@ namespace Bubbles
 
       // Half the screen diagonal plus half a step: about 466 + 25 = 491 for the default 50
       // spacing, so the rotated grid still covers every corner.
-      float HALF_SIZE = (float)Math.Sqrt(800 * 800 + 480 * 480) * 0.5f + this.Seperation * 0.5f;
+      float halfSize = (float)Math.Sqrt(800 * 800 + 480 * 480) * 0.5f + this.Seperation * 0.5f;
 
-      for (float y = -HALF_SIZE; y <= HALF_SIZE; y += this.Seperation)
+      for (float y = -halfSize; y <= halfSize; y += this.Seperation)
       {
-        var width = (float)Math.Sqrt(HALF_SIZE * HALF_SIZE - y * y);
+        var width = (float)Math.Sqrt(halfSize * halfSize - y * y);
 
-        for (float x = -HALF_SIZE; x <= HALF_SIZE; x += this.Seperation)
+        for (float x = -halfSize; x <= halfSize; x += this.Seperation)
         {
-          // Points outside the circle of radius HALF_SIZE are skipped.
+          // Points outside the circle of radius halfSize are skipped.
           if (x < -width || x > width)
             continue;
 
-          var circleFadeOut = (x + HALF_SIZE) / HALF_SIZE * 0.5f;
+          var circleDelay = (x + halfSize) / halfSize * 0.5f;
           // Circles on the left start at progress 0 and the right edge at 0.5; each reaches full
           // size 0.5 later, so all are full when progress is 1.
-          var alpha = MathHelper.Clamp(-circleFadeOut * 1 + 2 * progress, 0, 1);
+          var growth = MathHelper.Clamp(-circleDelay + 2 * progress, 0, 1);
 
           var position = new Vector3(x, y, 0);
 
@@ -71,9 +71,9 @@ namespace Bubbles
             new Vector2(position.X, position.Y), 
             null, 
             Color.White, 
-            alpha * (float)Math.PI * 2, 
+            growth * (float)Math.PI * 2, 
             origin, 
-            scale * alpha, 
+            scale * growth, 
             SpriteEffects.None, 
             0);
         }

@@ -48,13 +48,13 @@ namespace Bubbles
 
             State = LevelState.Intro;
 
-            Animation camera = levelData.CameraTrack.Length > 1 ? (Animation)new CameraAnimation(this, levelData.CameraTrack) : new DelayAnimation(IntroDuration);
+            Animation cameraAnimation = levelData.CameraTrack.Length > 1 ? (Animation)new CameraAnimation(this, levelData.CameraTrack) : new DelayAnimation(IntroDuration);
 
             // The title and goal fade in while the camera follows the track, then fade out.
             introAnimation = new SequentialAnimation(
                 new LayeredAnimation(
                     new SequentialAnimation(new DelayAnimation(IntroFade), FadeIntroText(1)),
-                    camera),
+                    cameraAnimation),
                 FadeIntroText(0));
 
             // Play starts by itself when the intro ends, as it does on a first press.

@@ -96,7 +96,7 @@ namespace Bubbles
 				fixture = FixtureFactory.CreateCircle (Level.World, JointRadius, 1);
 				fixture.Body.LinearDamping = 0.5f;
 				fixture.Body.BodyType = BodyType.Dynamic;
-				fixture.Body.Position = Vector2.Lerp (start, end, (float)(x + 1) / (float)numSegments);
+				fixture.Body.Position = Vector2.Lerp (start, end, (float)(x + 1) / numSegments);
 				fixture.CollidesWith = CollisionCategory.None;
 
 				Level.World.AddJoint (new DistanceJoint (EndBody, fixture.Body, Vector2.Zero, Vector2.Zero) { Length = segmentLength });
