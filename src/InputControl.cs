@@ -193,19 +193,19 @@ namespace Bubbles
             // path.
             DebugEnabled = false;
 
-            var buffer = new Vector3(0.05f, 0.05f, 0f);
+            var shadowOffset = new Vector3(0.05f, 0.05f, 0f);
 
             if (Level.SelectedObject != null && Level.SelectedObject.CanJump)
             {
                 // The selector ring scales with the bubble's current radius against its base
                 // radius and spins 5 rad/s.
                 selector.Scale = Vector2.One * Level.SelectedObject.Radius / Level.SelectedObject.BaseRadius;
-                selector.Size = Vector2.One * 120 * 0.025f;
+                selector.Size = Vector2.One * 120 * GameSettings.WorldScale;
                 selector.Rotation = (float)gameTime.TotalGameTime.TotalSeconds * 5;
                 selector.Position = Level.SelectedObject.Position;
-                // Gray copy offset by the small buffer, drawn first as a drop shadow under the
+                // Gray copy offset by shadowOffset, drawn first as a drop shadow under the
                 // white one.
-                selector.Position += new Vector2(buffer.X, buffer.Y);
+                selector.Position += new Vector2(shadowOffset.X, shadowOffset.Y);
                 selector.Color = Color.Gray;
                 selector.Draw(context);
                 selector.Position = Level.SelectedObject.Position;
@@ -232,7 +232,7 @@ namespace Bubbles
 
                     length = Vector2.Subtract(headStart, start).Length();
 
-                    context.PrimitiveBatch.DrawConstrainedBillboard(indicatorArrow, buffer + new Vector3(headStart, 0), buffer + new Vector3(end, 0),
+                    context.PrimitiveBatch.DrawConstrainedBillboard(indicatorArrow, shadowOffset + new Vector3(headStart, 0), shadowOffset + new Vector3(end, 0),
                                                       IndicatorArrowThickness, null, null, Color.Gray);
 
                     context.PrimitiveBatch.DrawConstrainedBillboard(indicatorArrow, new Vector3(headStart, 0), new Vector3(end, 0),
@@ -243,7 +243,7 @@ namespace Bubbles
                     {
                         start += direction * (Level.SelectedObject.Radius + IndicatorBodySeperation);
                         Matrix transform = Matrix.CreateScale(length * IndicatorBodyLength, 1, 1);
-                        context.PrimitiveBatch.DrawConstrainedBillboard(indicatorBody, buffer + new Vector3(start, 0), buffer + new Vector3(headStart, 0),
+                        context.PrimitiveBatch.DrawConstrainedBillboard(indicatorBody, shadowOffset + new Vector3(start, 0), shadowOffset + new Vector3(headStart, 0),
                                                          IndicatorBodyThickness, transform, null, Color.Gray);
                         context.PrimitiveBatch.DrawConstrainedBillboard(indicatorBody, new Vector3(start, 0), new Vector3(headStart, 0),
                                                          IndicatorBodyThickness, transform, null, IndicatorColor);
@@ -256,11 +256,11 @@ namespace Bubbles
         {
             if (e.Key == Keys.Left)
             {
-                Level.SelectedObject = Level.FindFlyingBubbleDirection(Level.SelectedObject, -1);
+                Level.SelectedObject = Level.FindSleepingBubbleInDirection(Level.SelectedObject, -1);
             }
             else if (e.Key == Keys.Right)
             {
-                Level.SelectedObject = Level.FindFlyingBubbleDirection(Level.SelectedObject, 1);
+                Level.SelectedObject = Level.FindSleepingBubbleInDirection(Level.SelectedObject, 1);
             }
         }
 
@@ -306,7 +306,7 @@ namespace Bubbles
             }
 
             // Reset camera speed
-            Level.CameraSpeed = 150;
+            Level.CameraSpeed = Level.MaxCameraSpeed;
         }
 
         void input_MouseMove(object sender, MouseEventArgs e)
@@ -383,9 +383,9 @@ namespace Bubbles
         float DenormalizeZoom(float zoom)
         {
             if (zoom >= 0)
-                return zoom = 1 + zoom;
+                return 1 + zoom;
             else
-                return zoom = 1f / (1 - zoom);
+                return 1f / (1 - zoom);
         }
 
         Fixture QueryFixture(Vector2 p)
@@ -486,7 +486,7 @@ namespace Bubbles
             // Clears the selection first so a missed press leaves nothing selected.
             Level.SelectedObject = null;
 
-            Bubble bubble = Level.FindNearestFlyingBubble(p);
+            Bubble bubble = Level.FindNearestSleepingBubble(p);
             // True when the press hits a bubble even if it can't jump, so no pan starts from a
             // press on a bubble.
             if (bubble != null && Vector2.DistanceSquared(bubble.Position, p) < (bubble.Radius + MinPickRadius) * (bubble.Radius + MinPickRadius))
@@ -517,7 +517,7 @@ namespace Bubbles
                 if (strengthIndicator.Length() > 0.1f)
                 {
                     Level.SelectedObject.EndJump(strengthIndicator * StrengthScaler);
-                    Level.CameraSpeed = 150;
+                    Level.CameraSpeed = Level.MaxCameraSpeed;
                     // Keeps the camera's current offset from the bubble so the follow starts
                     // without a jump.
                     Level.CameraChaseOffset = Level.Camera.Position - Level.SelectedObject.Position;

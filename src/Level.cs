@@ -125,7 +125,7 @@ namespace Bubbles
         /// <summary>
         /// Gets how fast the Camera can move. Default is 150.
         /// </summary>
-        public float CameraSpeed = 150;
+        public float CameraSpeed = MaxCameraSpeed;
 
         /// <summary>
         /// Also used as camera chasing timer.
@@ -176,7 +176,7 @@ namespace Bubbles
 
         public float NoInputTimer = 0;
 
-        public bool ExistButtonDown = false;
+        public bool ExitButtonDown = false;
 
         public bool Paused = false;
 
@@ -287,7 +287,7 @@ namespace Bubbles
         private SoundEffectInstance coinSoundInstance;
 
         public LevelSummary Summary = new LevelSummary();
-        private LevelSummary mySummary = new LevelSummary();
+        private LevelSummary finalSummary = new LevelSummary();
 
         public bool IntroAnimationEnabled = true;
 
@@ -364,9 +364,9 @@ namespace Bubbles
         /// Scale from the 800x480 design resolution to the real back buffer; at 1280x720 it is 1.6
         /// by 1.5.
         /// </summary>
-        public static readonly Vector2 RenderScale = new Vector2((float)MainGame.BackBufferWidth / 800.0f, (float)MainGame.BackBufferHeight / 480.0f);
+        public static readonly Vector2 RenderScale = new Vector2(MainGame.BackBufferWidth / 800.0f, MainGame.BackBufferHeight / 480.0f);
 
-        public static readonly Matrix RenderTransform = Matrix.CreateScale((float)MainGame.BackBufferWidth / 800.0f, (float)MainGame.BackBufferHeight / 480.0f, 1.0f);
+        public static readonly Matrix RenderTransform = Matrix.CreateScale(MainGame.BackBufferWidth / 800.0f, MainGame.BackBufferHeight / 480.0f, 1.0f);
 
         private static bool TrialModeTracked = false;
 
@@ -449,9 +449,9 @@ namespace Bubbles
 
         protected virtual void KeyDown(object sender, KeyboardEventArgs e)
         {
-            if ((Keys)e.Key == Keys.Escape)
+            if (e.Key == Keys.Escape)
             {
-                ExistButtonDown = true;
+                ExitButtonDown = true;
             }
         }
 
@@ -519,24 +519,24 @@ namespace Bubbles
             if ((this is MenuLevel) == false)
             {
                 menu.Add(pauseButton = CreateButton("UI/Play", "UI/Button", -1000, -1000));
-                // The same button both pauses and resumes. Pausing sets ExistButtonDown so that
+                // The same button both pauses and resumes. Pausing sets ExitButtonDown so that
                 // Update opens the pause menu this frame.
                 pauseButton.Click += (o, e) =>
                 {
                     menu.Click(pauseButton);
 
-                    if (!ExistButtonDown && !pauseButtonDown)
+                    if (!ExitButtonDown && !pauseButtonDown)
                     {
                         BubblesGameAndroid.ChartBoostHelper.showAd();
                         Paused = true;
-                        ExistButtonDown = true;
+                        ExitButtonDown = true;
                         pauseButtonDown = true;
                     }
                     else
                     {
                         Paused = false;
                         pauseButtonDown = false;
-                        ExistButtonDown = false;
+                        ExitButtonDown = false;
 
                         // Indices 1 to 3 are the pause menu that Update shows after the pause
                         // button: restart, menu and sound.
@@ -1089,17 +1089,16 @@ namespace Bubbles
         /// </summary>
         public Button CreateButton(string texture, string background, float X = -1000, float Y = -1000)
         {
-            Texture2D b = SharedContent.LoadTexture(background);
-            Color fc = new Color(86, 53, 0);
+            Texture2D backgroundTexture = SharedContent.LoadTexture(background);
             return new Button(Input)
             {
                 Position = new Vector2(X, Y),
                 Alpha = 0,
                 Enabled = false,
-                Background = new Sprite(b),
+                Background = new Sprite(backgroundTexture),
                 Foreground = new Sprite(SharedContent.LoadTexture(texture)),
-                ForegroundColor = fc,
-                Bounds = new Rectangle(-b.Width / 2, -b.Height / 2, b.Width, b.Height),
+                ForegroundColor = new Color(86, 53, 0),
+                Bounds = new Rectangle(-backgroundTexture.Width / 2, -backgroundTexture.Height / 2, backgroundTexture.Width, backgroundTexture.Height),
             };
         }
 
@@ -1125,7 +1124,7 @@ namespace Bubbles
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1150,7 +1149,7 @@ namespace Bubbles
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1172,11 +1171,11 @@ namespace Bubbles
                         Position = new Vector2(Random.Next(0, 1080), Random.Next(-100, 600)),
                         Color = Color.White,
                         Scale = new Vector2(4, 4),
-                        Alpha = (float)Random.Next(1, 6) / 10f,
+                        Alpha = Random.Next(1, 6) / 10f,
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1201,7 +1200,7 @@ namespace Bubbles
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1223,11 +1222,11 @@ namespace Bubbles
                         Position = new Vector2(Random.Next(0, 1136), 650),
                         Color = Color.Black,
                         Scale = Vector2.One * (Random.Next(2, 5) / 10f),
-                        Alpha = (float)Random.Next(5, 10) / 10f,
+                        Alpha = Random.Next(5, 10) / 10f,
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1249,11 +1248,11 @@ namespace Bubbles
                         Position = new Vector2(Random.Next(0, 1136), 20),
                         Color = Color.White,
                         Scale = Vector2.One * Random.Next(2, 5),
-                        Alpha = (float)Random.Next(5, 10) / 10f,
+                        Alpha = Random.Next(5, 10) / 10f,
                     });
 
                     SequentialAnimation levelAni = new SequentialAnimation(
-                        new DelayAnimation((float)Random.Next(0, 20)),
+                        new DelayAnimation(Random.Next(0, 20)),
                         new TweenAnimation<Vector2>()
                         {
                             From = sprite.Position,
@@ -1286,8 +1285,8 @@ namespace Bubbles
                 Bubble bubble = CreateBubble(startup.Start, startup.Type, startup.Weight);
 
                 // The launch impulse is a fifth of the vector from Start to End.
-                Vector2 velocity = (startup.End - startup.Start) * 0.2f;
-                bubble.Body.ApplyLinearImpulse(ref velocity);
+                Vector2 impulse = (startup.End - startup.Start) * 0.2f;
+                bubble.Body.ApplyLinearImpulse(ref impulse);
 
                 if (FocusedObject == null)
                 {
@@ -1448,48 +1447,47 @@ namespace Bubbles
                     Rotation = Random.Next(0, 360),
                     Scale = Vector2.One * 0.2f,
                 };
-                var spr = sprite;
-                woodAnimationSprite.Add(spr);
+                woodAnimationSprite.Add(sprite);
                 Vector2 to = new Vector2(0, 0);
 
                 if (i == 0)
                 {
-                    to = new Vector2(spr.Position.X - Random.Next(20, 100), spr.Position.Y + Random.Next(20, 100));
+                    to = new Vector2(sprite.Position.X - Random.Next(20, 100), sprite.Position.Y + Random.Next(20, 100));
                 }
                 else if (i == 1)
                 {
-                    to = new Vector2(spr.Position.X - Random.Next(20, 100), spr.Position.Y - Random.Next(20, 100));
+                    to = new Vector2(sprite.Position.X - Random.Next(20, 100), sprite.Position.Y - Random.Next(20, 100));
                 }
                 else if (i == 2)
                 {
-                    to = new Vector2(spr.Position.X - Random.Next(20, 100), spr.Position.Y + Random.Next(20, 100));
+                    to = new Vector2(sprite.Position.X - Random.Next(20, 100), sprite.Position.Y + Random.Next(20, 100));
                 }
                 else if (i == 3)
                 {
-                    to = new Vector2(spr.Position.X + Random.Next(20, 100), spr.Position.Y - Random.Next(20, 100));
+                    to = new Vector2(sprite.Position.X + Random.Next(20, 100), sprite.Position.Y - Random.Next(20, 100));
                 }
                 else if (i == 4)
                 {
-                    to = new Vector2(spr.Position.X + Random.Next(20, 100), spr.Position.Y + Random.Next(20, 100));
+                    to = new Vector2(sprite.Position.X + Random.Next(20, 100), sprite.Position.Y + Random.Next(20, 100));
                 }
 
                 woodDisappear = new SequentialAnimation(
                     new TweenAnimation<Vector2>()
                     {
-                        From = spr.Position,
+                        From = sprite.Position,
                         To = to,
                         Duration = TimeSpan.FromSeconds(0.3),
                         Curve = Curves.Sin,
                         Repeat = 1,
                         TargetProperty = "Position",
-                        Target = spr,
+                        Target = sprite,
                     });
 
                 woodDisappear.Completed += (o, e) =>
                 {
                     // Each dust sprite is hidden after its single 0.3-second flight rather than
                     // being removed.
-                    spr.Alpha = 0;
+                    sprite.Alpha = 0;
                 };
                 woodDisappear.Play();
 
@@ -1553,26 +1551,26 @@ namespace Bubbles
             bubbleDestroyEffect.Color = !bubble.IsBlack ? new Color(255, 200, 0) : Color.Black;
             ((SphereEmitter)bubbleDestroyEffect.Emitter).Radius = bubble.Radius;
             // The particle count scales with weight: a bubble of weight 3 emits 30.
-            bubbleDestroyEffect.Trigger(new Vector3(bubble.Position, 10), (int)(10 * bubble.Weight));
+            bubbleDestroyEffect.Trigger(new Vector3(bubble.Position, 10), 10 * bubble.Weight);
         }
 
-        public bool DestroyBody(Body Body)
+        public bool DestroyBody(Body body)
         {
             // Only queues the body. It is removed in UpdateDeletions after the next step, and a
             // body already queued is not queued again.
-            if (Body != null && !deletedBodies.Contains(Body))
+            if (body != null && !deletedBodies.Contains(body))
             {
-                deletedBodies.Add(Body);
+                deletedBodies.Add(body);
                 return true;
             }
             return false;
         }
 
-        public void DestroyJoint(Joint Body)
+        public void DestroyJoint(Joint joint)
         {
-            if (Body != null && !deletedJoints.Contains(Body))
+            if (joint != null && !deletedJoints.Contains(joint))
             {
-                deletedJoints.Add(Body);
+                deletedJoints.Add(joint);
             }
         }
 
@@ -1675,7 +1673,7 @@ namespace Bubbles
             // Success needs the target count reached and also either five seconds without a touch
             // or no sleeping non-black bubble left, so a level does not end while a bubble can
             // still be launched.
-            return RescuedBubbles >= LevelData.TargetBubblesToRescue && (NoInputForAWhile || FindNearestFlyingBubble(Vector2.Zero) == null);
+            return RescuedBubbles >= LevelData.TargetBubblesToRescue && (NoInputForAWhile || FindNearestSleepingBubble(Vector2.Zero) == null);
         }
 
         protected virtual bool FailureConditionSatisfied()
@@ -1688,7 +1686,7 @@ namespace Bubbles
             }
 
             int TotalTargetCount = 0;
-            bool fireWhenNoTarget = false;
+            bool hasSleepingBubble = false;
             foreach (IGameObject obj in WorldObjects)
             {
                 var b = obj as Bubble;
@@ -1696,7 +1694,7 @@ namespace Bubbles
                 {
                     if (b.State == BubbleState.Sleep)
                     {
-                        fireWhenNoTarget = true;
+                        hasSleepingBubble = true;
                     }
 
                     // Sums the weight of every non-black bubble, so a bubble of weight 3 counts as
@@ -1710,7 +1708,7 @@ namespace Bubbles
 
             // The level fails when the target can no longer be reached, or when no sleeping
             // non-black bubble remains to launch.
-            if (TotalTargetCount < LevelData.TargetBubblesToRescue || !fireWhenNoTarget)
+            if (TotalTargetCount < LevelData.TargetBubblesToRescue || !hasSleepingBubble)
             {
                 return true;
             }
@@ -1729,15 +1727,15 @@ namespace Bubbles
         {
 
             int rating = 1;
-            int total_pop_weight = 0;
+            int totalStartupWeight = 0;
             foreach (LevelBubble startup in LevelData.Startups)
             {
-                total_pop_weight += startup.Weight;
+                totalStartupWeight += startup.Weight;
             }
 
             // One star is always given. Rescuing at least 60% of the startup weight adds one; for
             // a total weight of 10 that means 6 or more.
-            if (RescuedBubbles >= total_pop_weight * 0.6f)
+            if (RescuedBubbles >= totalStartupWeight * 0.6f)
             {
                 rating++;
             }
@@ -1757,7 +1755,7 @@ namespace Bubbles
                 Bubbles = (int)(RescuedBubbles * ScoreBubbleMultiplier),
                 Coins = (int)(Coins * ScoreCoinMultiplier),
                 Time = (int)(50000 / (20 + TimeUsed.TotalSeconds)),
-                Skill = (int)(10000 / (1 + TotalJumps)),
+                Skill = 10000 / (1 + TotalJumps),
                 Rating = rating,
                 Highscore = MainGame.GetLevelHighScore(LevelData.Index),
                 HighRating = MainGame.GetLevelRating(LevelData.Index),
@@ -1830,7 +1828,7 @@ namespace Bubbles
 
             if (!(this is MenuLevel))
             {
-                ShowSummary(EndingBasket == null ? 0 : (float)ScreenTransitionDuration, ComputeSummary());
+                ShowSummary(EndingBasket == null ? 0 : ScreenTransitionDuration, ComputeSummary());
 
                 MainGame.UnlockNextLevel();
 
@@ -1989,13 +1987,13 @@ namespace Bubbles
                 GamePadThisFrame = GamePad.GetState(GameSettings.PlayerIndex.Value);
             }
 
-            if (GamePadBackPressed || ExistButtonDown)
+            if (GamePadBackPressed || ExitButtonDown)
             {
                 // While input is enabled, back toggles the pause menu. restartButton.Enabled shows
                 // whether that menu is already open.
                 if (InputControl.Input.Enabled)
                 {
-                    ExistButtonDown = false;
+                    ExitButtonDown = false;
                     if (restartButton.Enabled == false)
                     {
                         PlayBackSound();
@@ -2020,7 +2018,7 @@ namespace Bubbles
                 }
                 else if (summaryComplete.Alpha >= 1 || (purchase != null && purchase.Alpha >= 1))
                 {
-                    ExistButtonDown = false;
+                    ExitButtonDown = false;
                     PlayBackSound();
                     HideSummary(0);
                     if (ReturnToMenu != null)
@@ -2074,10 +2072,10 @@ namespace Bubbles
                 NoInputTimer = 0;
             }
 
-            // try find a flying bubble if there's no trace object at present.
+            // try find a sleeping bubble if there's no trace object at present.
             if (FocusedObject == null && focusTimer > 2 && RescuedBubbles < LevelData.TargetBubblesToRescue)
             {
-                FocusedObject = FindNearestFlyingBubble(Camera.Position);
+                FocusedObject = FindNearestSleepingBubble(Camera.Position);
             }
 
             if (FocusedObject != null && State != LevelState.Intro)
@@ -2120,18 +2118,18 @@ namespace Bubbles
                 Camera.Position += delta * (distance - 400 / Camera.Zoom);
             }
 
-            Vector2 secondPosition = Vector2.Zero;
+            Vector2 velocityLead = Vector2.Zero;
 
             if (focusedObject is Bubble)
             {
                 // When following a bubble, the target leads by 0.2 seconds of its velocity.
-                secondPosition = ((Bubble)focusedObject).Body.LinearVelocity * 0.2f;
+                velocityLead = ((Bubble)focusedObject).Body.LinearVelocity * 0.2f;
             }
 
             // The eased step on each axis is capped at CameraSpeed world units per second; after
             // success or failure the cap drops to 5.
-            Camera.X += MathHelper.Clamp((targetCameraPosition.X + secondPosition.X - Camera.X) * dt * 5, -CameraSpeed * dt, CameraSpeed * dt);
-            Camera.Y += MathHelper.Clamp((targetCameraPosition.Y + secondPosition.Y - Camera.Y) * dt * 5, -CameraSpeed * dt, CameraSpeed * dt);
+            Camera.X += MathHelper.Clamp((targetCameraPosition.X + velocityLead.X - Camera.X) * dt * 5, -CameraSpeed * dt, CameraSpeed * dt);
+            Camera.Y += MathHelper.Clamp((targetCameraPosition.Y + velocityLead.Y - Camera.Y) * dt * 5, -CameraSpeed * dt, CameraSpeed * dt);
 
             Camera.Position = ClampCameraPosition(Camera.Position);
 
@@ -2185,7 +2183,7 @@ namespace Bubbles
 
             // The exit request is dropped at the end of every frame, so a key press that was not
             // handled this frame does not carry over.
-            ExistButtonDown = false;
+            ExitButtonDown = false;
             if (!Paused)
             {
                 foreach (Body body in World.BodyList)
@@ -2242,7 +2240,7 @@ namespace Bubbles
             return result;
         }
 
-        public Bubble FindNearestFlyingBubble(Vector2 p)
+        public Bubble FindNearestSleepingBubble(Vector2 p)
         {
             Bubble result = null;
             float distance = float.MaxValue;
@@ -2250,8 +2248,8 @@ namespace Bubbles
             foreach (IGameObject obj in WorldObjects)
             {
                 var b = obj as Bubble;
-                // This search looks for sleeping, non-black bubbles despite its name; the success
-                // check uses it to tell whether any launchable bubble remains.
+                // Sleeping, non-black bubbles; the success check uses it to tell whether any
+                // launchable bubble remains.
                 if (b != null && b.State == BubbleState.Sleep && !b.IsBlack)
                 {
                     float d = Vector2.DistanceSquared(b.Position, p);
@@ -2266,7 +2264,7 @@ namespace Bubbles
             return result;
         }
 
-        public Bubble FindFlyingBubbleDirection(Bubble input, float direction)
+        public Bubble FindSleepingBubbleInDirection(Bubble input, float direction)
         {
             // With no bubble given, the search starts from the camera centre.
             Vector2 target = input == null ? Camera.Position : input.Position;
@@ -2342,7 +2340,7 @@ namespace Bubbles
 
         public void ShowSummary(float delay, LevelSummary summary)
         {
-            mySummary = summary;
+            finalSummary = summary;
             // TotalScore is set on the summary passed in; Summary, the shown copy, counts up to it
             // through the tweens below.
             summary.TotalScore = summary.Bubbles + summary.Coins + summary.Skill + summary.Time;
@@ -2824,7 +2822,7 @@ namespace Bubbles
                 MainGame.SetLevelRating(LevelData.Index, summary.Rating);
             }
 
-            SoundEffectInstance soundCount = null;
+            SoundEffectInstance scoreSoundInstance = null;
 
             // The looping score sound starts when the first count begins and stops when the
             // highscore count ends, so it covers the whole count-up.
@@ -2833,19 +2831,19 @@ namespace Bubbles
             {
                 if (SoundEnabled)
                 {
-                    soundCount = scoreSound.CreateInstance();
-                    soundCount.IsLooped = true;
-                    soundCount.Play();
+                    scoreSoundInstance = scoreSound.CreateInstance();
+                    scoreSoundInstance.IsLooped = true;
+                    scoreSoundInstance.Play();
                 }
             };
 
             scoreCountEnd.Completed += (o, e) =>
             {
-                // soundCount is set only in scoreCountStart.Completed, whose delay ends before the
+                // scoreSoundInstance is set only in scoreCountStart.Completed, whose delay ends before the
                 // highscore tween does, and only when sound is on.
-                if (soundCount != null)
+                if (scoreSoundInstance != null)
                 {
-                    soundCount.Stop();
+                    scoreSoundInstance.Stop();
                 }
             };
 
@@ -2890,7 +2888,7 @@ namespace Bubbles
                 };
             }
 
-            mySummary = summary;
+            finalSummary = summary;
             summaryAnimation.Completed += (o, e) => SummaryAnimationComplete(o, e);
 
             // star
@@ -2919,12 +2917,12 @@ namespace Bubbles
 
         private void SummaryAnimationComplete(object sender, EventArgs e)
         {
-            if (Summary != null && mySummary != null)
+            if (Summary != null && finalSummary != null)
             {
                 // Once the animation ends, the shown highscore and rating become the best of the
                 // old and new values.
-                Summary.Highscore = Math.Max(mySummary.TotalScore, mySummary.Highscore);
-                Summary.HighRating = Math.Max(mySummary.HighRating, mySummary.Rating);
+                Summary.Highscore = Math.Max(finalSummary.TotalScore, finalSummary.Highscore);
+                Summary.HighRating = Math.Max(finalSummary.HighRating, finalSummary.Rating);
             }
         }
 
@@ -3327,7 +3325,7 @@ namespace Bubbles
                 {
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, RasterizerState.CullNone, BasicEffect);
                     background.Position = Camera.Position;
-                    background.Scale = 0.025f;
+                    background.Scale = GameSettings.WorldScale;
                     background.Draw(gameTime, spriteBatch, context.ClipBounds);
                     spriteBatch.End();
                 }
@@ -3479,7 +3477,7 @@ namespace Bubbles
             {
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, RasterizerState.CullNone, BasicEffect);
                 foreground.Position = Camera.Position;
-                foreground.Scale = 0.025f;
+                foreground.Scale = GameSettings.WorldScale;
                 foreground.Draw(gameTime, spriteBatch, context.ClipBounds);
                 spriteBatch.End();
             }

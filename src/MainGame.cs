@@ -107,7 +107,7 @@ ContentTypeReaderManager.AddTypeCreator(
 								
                 Content.RootDirectory = "Content";
 
-                TargetElapsedTime = TimeSpan.FromTicks(10000000/TargetFrameRate);
+                TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond/TargetFrameRate);
 
                 Components.Add(new InputComponent());
                 Components.Add(ScreenManager = new ScreenManager(this));

@@ -171,8 +171,8 @@ namespace Bubbles
                             TargetProperty = "Scale",
                             Duration = TimeSpan.FromSeconds(duration * 0.5f),
                             Curve = Nine.Curves.Sin,
-                            From = Vector2.One * 0,
-                            To = Vector2.One * 1f,
+                            From = Vector2.Zero,
+                            To = Vector2.One,
                         },
                         new TweenAnimation<Vector2>
                         {
@@ -229,7 +229,7 @@ namespace Bubbles
                             TargetProperty = "Scale",
                             Duration = TimeSpan.FromSeconds(duration * 0.5f),
                             Curve = Nine.Curves.Sin,
-                            From = Vector2.One * 0,
+                            From = Vector2.Zero,
                             To = Vector2.One * 1.3f,
                         },
                         new TweenAnimation<Vector2>
@@ -260,9 +260,7 @@ namespace Bubbles
         /// </summary>
         public void HideButton(int index)
         {
-            IAnimation anim = null;
-            var i= index;
-            var b = showedButtons[i];
+            var b = showedButtons[index];
 
             // Disabled at once, before the fade-out starts.
             b.Enabled = false;
@@ -271,7 +269,7 @@ namespace Bubbles
 
             ch.Play(new SequentialAnimation(
                 new DelayAnimation(0.1f),
-                anim = new LayeredAnimation(
+                new LayeredAnimation(
                     new TweenAnimation<float>
                     {
                         Target = b,

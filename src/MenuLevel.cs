@@ -137,8 +137,8 @@ namespace Bubbles {
             lockedTexture = SharedContent.LoadTexture("UI/Locked");
             // Loads every thumbnail up front, so swapping textures during a flip finds them
             // already loaded.
-            foreach (var v in MainGame.LevelMetadata) {
-                SharedContent.LoadTexture(v.Thumbnail);
+            foreach (var metadata in MainGame.LevelMetadata) {
+                SharedContent.LoadTexture(metadata.Thumbnail);
             }
 
             levelBackdrop = SharedContent.LoadTexture("UI/LevelBackdrop");
@@ -394,7 +394,7 @@ namespace Bubbles {
             // Ignores the request while a flip is still running, that is, unless FlipAmount is
             // within 10 of a multiple of 400. A new tween started mid-flip would move the carousel
             // away from a resting slot.
-            if (Math.Abs(Math.IEEERemainder((double)FlipAmount, 400)) > 10)
+            if (Math.Abs(Math.IEEERemainder(FlipAmount, 400)) > 10)
                 return;
 
             var nextLevelIndex = (CurrentLevelIndex + 1) % MainGame.LevelMetadata.Length;
@@ -416,7 +416,7 @@ namespace Bubbles {
         }
 
         void SelectPreviousLevel() {
-            if (Math.Abs(Math.IEEERemainder((double)FlipAmount, 400)) > 10)
+            if (Math.Abs(Math.IEEERemainder(FlipAmount, 400)) > 10)
                 return;
 
             // C# % keeps the sign, so index 0 gives -1 here.
@@ -743,7 +743,7 @@ namespace Bubbles {
 
             // Back steps out one layer at a time: from the picker to the main menu, from the
             // credits to the main menu, and from the main menu it exits the game.
-            if (GamePadBackPressed || ExistButtonDown) {
+            if (GamePadBackPressed || ExitButtonDown) {
                 if (nextButton.Enabled) {
                     PlayBackSound();
                     menu.HideButtons(0.2f, -1);
@@ -915,22 +915,22 @@ namespace Bubbles {
             context.SpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, scisserRasterizerState, null, RenderTransform);
 
             // Offset inside the current 400-unit slot, e.g. FlipAmount 1000 gives 200.
-            var flipAmount = FlipAmount - (int)(FlipAmount / 400) * 400;
+            var slotOffset = FlipAmount - (int)(FlipAmount / 400) * 400;
             // At rest after a forward flip the offset would be 0. Treating it as 400 keeps the
             // current thumbnail centred at 800 - 400 = 400.
-            if (flipAmount <= 0.0001f && flipForward) {
-                flipAmount = 400;
+            if (slotOffset <= 0.0001f && flipForward) {
+                slotOffset = 400;
             }
 
             // During the forward wrap FlipAmount runs from -400 to 0, which maps to an offset of 0
             // to 400.
             if (FlipAmount < 0) {
-                flipAmount = FlipAmount + 400;
+                slotOffset = FlipAmount + 400;
             }
 
             // Forward flips slide the new thumbnail in from the right (X 800 down to 400).
             // Backward flips bring it in from the left.
-            currentLevelThumbnail.Position.X = -flipAmount + (flipForward ? 800 : 400);
+            currentLevelThumbnail.Position.X = -slotOffset + (flipForward ? 800 : 400);
             currentLevelThumbnail.Draw(context);
             var texture = currentLevelThumbnail.Texture;
             // The backdrop is drawn on top of each thumbnail at the same place and size, then the
@@ -939,7 +939,7 @@ namespace Bubbles {
             currentLevelThumbnail.Draw(context);
             currentLevelThumbnail.Texture = texture;
 
-            swapLevelThumbnail.Position.X = -flipAmount + (flipForward ? 400 : 800);
+            swapLevelThumbnail.Position.X = -slotOffset + (flipForward ? 400 : 800);
             swapLevelThumbnail.Draw(context);
             texture = swapLevelThumbnail.Texture;
             swapLevelThumbnail.Texture = levelBackdrop;
@@ -956,9 +956,9 @@ namespace Bubbles {
             // The origin is the right edge at half height, so every line is right-aligned at X
             // 760.
             var size = font.MeasureString(p);
-            Vector2 vector2 = new Vector2(size.X, size.Y / 2);
+            Vector2 origin = new Vector2(size.X, size.Y / 2);
             // 0.025 scales the design units down to world units, e.g. X 760 lands at 19.
-            context.SpriteBatch.DrawString(font, p, new Vector2(760, lineY) * 0.025f, Color.White, 0, vector2, 0.025f * scale, SpriteEffects.None, 0);
+            context.SpriteBatch.DrawString(font, p, new Vector2(760, lineY) * GameSettings.WorldScale, Color.White, 0, origin, GameSettings.WorldScale * scale, SpriteEffects.None, 0);
             // The line spacing follows the scale: 50 units for scale 1, 37.5 for 0.75.
             lineY += 50 * scale;
         }

@@ -125,7 +125,7 @@ namespace Bubbles.Tests
             level.State = LevelState.Playing;
             while (level.RescuedBubbles < level.LevelData.TargetBubblesToRescue)
             {
-                Bubble bubble = level.FindNearestFlyingBubble(Vector2.Zero);
+                Bubble bubble = level.FindNearestSleepingBubble(Vector2.Zero);
                 // Side by side on the basket's bar, so that no bubble lands on another.
                 bubble.Body.Position = level.LevelData.EndingLocation.End + new Vector2(level.RescuedBubbles % 2 == 0 ? -0.6f : 0.6f, 1);
                 bubble.Body.LinearVelocity = Vector2.Zero;
