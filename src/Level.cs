@@ -975,7 +975,7 @@ namespace Bubbles
             Camera.Input.Enabled = false;
             // The maximum zoom is 40 pixels per world unit at a back buffer 800 wide and scales
             // with width; at 1280 it is 64.
-            Camera.MaxZoom = 40f * MainGame.BackBufferWidth / 800f;
+            Camera.MaxZoom = GameSettings.InvertWorldScale * MainGame.BackBufferWidth / 800f;
             // Minimum zoom is the maximum divided by 2.25, so at most 2.25 times more world fits
             // on screen.
             Camera.MinZoom = Camera.MaxZoom * 1 / 2.25f;
